@@ -428,7 +428,7 @@ namespace Galsato.Mark.Ellatec.App
 			}
 			if(drive != "" && !drive.EndsWith("\\") && !drive.EndsWith("/")) drive += Path.DirectorySeparatorChar;
 			if(drive != ejectediPodDrive) ejectediPodDrive = "";
-			if(drive == ejectediPodDrive || drive == iPodDrive) return;
+			if(drive == iPodDrive || (drive != "" && drive == ejectediPodDrive)) return;
 
 			bool arrived = (iPodDrive == "");
 			iPodDrive = drive;

@@ -1,0 +1,144 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using Xunit;
+using Galsato.Mark.Ellatec.App;
+using Galsato.Mark.Ellatec.Libraries.PluginLibrary;
+
+namespace Galsato.Mark.Ellatec.Tests
+{
+	public class CoreTests
+	{
+		[Fact]
+		public void FirstStartSetsUpTheTrialAndShowsTheiTunesReminder()
+		{
+			string home = Path.Combine(Path.GetTempPath(), "home-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(home);
+			ProcessStartInfo psi = new ProcessStartInfo("mono", "Galsato.Mark.Ellatec.App.exe");
+			psi.WorkingDirectory = Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
+			psi.UseShellExecute = false;
+			psi.EnvironmentVariables["HOME"] = home;
+			psi.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(home, ".config");
+			Process app = Process.Start(psi);
+			try
+			{
+				string dataPath = Path.Combine(home, ".config", Application.CompanyName, Application.ProductName, Application.ProductVersion);
+				string trialKey = Path.Combine(home, ".mono", "registry", "CurrentUser", "software", Application.CompanyName.ToLower(), Application.ProductName.ToLower(), Application.ProductVersion, "siasd", "values.xml");
+				for(int i = 0; i < 300 && !(File.Exists(Path.Combine(dataPath, "WinIPA.sys")) && File.Exists(trialKey)); i++) Thread.Sleep(100);
+				Assert.True(File.Exists(Path.Combine(dataPath, "WinIPA.sys")));
+				Assert.Contains("MRTID", File.ReadAllText(trialKey));
+				Assert.False(app.HasExited);
+			}
+			finally
+			{
+				app.Kill();
+			}
+		}
+
+		[Fact]
+		public void TrialIsInForceAndRegistrationRefusesACode()
+		{
+			TestHost.BeginBehindTrial();
+			Assert.True(AppMain.IsTrial);
+			Registration reg = new Registration();
+			Assert.False(reg.Register("John Smith", "IPSAGNT-1234-5678-9012"));
+			Assert.False(reg.IsRegistered());
+			Assert.True(reg.IsTrialPeriod(AppMain.TrialDays));
+		}
+
+		[Fact]
+		public void MainWindowFindsTheiPodThroughTheSetting()
+		{
+			string root = TestHost.NewiPod();
+			using(MainForm form = TestHost.OpenMainForm(root))
+			{
+				Assert.Equal(root, form.iPodDrive);
+				Assert.Equal("Test iPod", AppMain.iPodName);
+				Assert.True(AppMain.iPodMounted);
+				foreach(GenericPlugin plugin in form.plugins)
+				{
+					Assert.Equal(root, plugin.iPodDrive);
+					Assert.True(plugin.iPodMounted);
+				}
+
+				// The disk gone: the window lets go of the iPod.
+				Directory.Delete(root, true);
+				form.FindiPod();
+				Assert.Equal("", form.iPodDrive);
+				Assert.False(AppMain.iPodMounted);
+			}
+		}
+
+		[Fact]
+		public void PreferencesAreSavedAndReadBackAndScheduleTheNextSync()
+		{
+			using(MainForm form = TestHost.OpenMainForm(TestHost.NewiPod()))
+			{
+				DateTime tomorrow = DateTime.Today.AddDays(1);
+				string day = tomorrow.DayOfWeek.ToString().Substring(0, 3);
+				foreach(string d in new string[] { "Sun", "Mon", "Tue", "Wed", "Thu", "Fri", "Sat" }) new SettingsDB().Set(Application.ProductName, "Sync" + d, "False");
+				form.DetermineNextAutoSync();
+				Assert.Equal(DateTime.MaxValue, form.nextAutoSync);
+
+				Preferences pref = new Preferences();
+				pref.Show();
+				TestHost.Find<CheckBox>(pref, "chkSyncOnDock").Checked = true;
+				TestHost.Find<CheckBox>(pref, "chkSync" + day).Checked = true;
+				TestHost.Find<DateTimePicker>(pref, "dtp" + day).Value = tomorrow.AddHours(21).AddMinutes(30);
+				TestHost.Find<Button>(pref, "btnOK").PerformClick();
+
+				Assert.Equal("True", new SettingsDB().Get(Application.ProductName, "SyncOnDock", ""));
+				Assert.Equal(tomorrow.AddHours(21).AddMinutes(30), form.nextAutoSync);
+				Preferences again = new Preferences();
+				Assert.True(TestHost.Find<CheckBox>(again, "chkSync" + day).Checked);
+				again.Dispose();
+			}
+		}
+
+		[Fact]
+		public void NotesAreWrittenAsNotesOrAsContacts()
+		{
+			string root = TestHost.NewiPod();
+			SettingsDB settingsDB = new SettingsDB();
+			settingsDB.Set("Notes Library", "IncludeAppFolder", "False");
+			try
+			{
+				settingsDB.Set("Notes Library", "NoteLocation", "N");
+				string note = NotesLibrary.TransferNoteToiPod(root, "Leo", "Good day<br>Lucky number 7", "Horoscopes");
+				Assert.Equal("<TITLE>Leo</TITLE>|Good day|Lucky number 7", File.ReadAllText(Path.Combine(root, "Notes", "Horoscopes", "Leo.txt"), Encoding.Unicode).TrimEnd().Replace("\r", "").Replace("\n", "|"));
+				Assert.NotEqual("", note);
+
+				settingsDB.Set("Notes Library", "NoteLocation", "C");
+				NotesLibrary.TransferNoteToiPod(root, "Leo", "Good day", "Horoscopes");
+				string card = File.ReadAllText(Path.Combine(root, "Contacts", Application.ProductName, "Horoscopes", "Leo.vcf"), Encoding.Unicode);
+				Assert.Contains("BEGIN:VCARD", card);
+				Assert.Contains("FN:_Leo", card);
+				Assert.Contains("ORG:Good day", card);
+			}
+			finally
+			{
+				settingsDB.Set("Notes Library", "NoteLocation", "N");
+			}
+		}
+
+		[Fact]
+		public void ALongNoteIsSplitIntoLinkedPages()
+		{
+			string root = TestHost.NewiPod();
+			new SettingsDB().Set("Notes Library", "NoteLocation", "N");
+			string body = new string('a', 2000) + new string('b', 2000);
+			string folder = NotesLibrary.TransferNoteToiPod(root, "Long", body, "Test");
+			string pages = Path.Combine(root, "Notes", "Test", "Long");
+			Assert.True(Directory.Exists(pages), folder);
+			Assert.Equal(3, Directory.GetFiles(pages).Length);
+			Assert.Contains("<a href=\"Page 2.txt\">", File.ReadAllText(Path.Combine(pages, "Page 1.txt"), Encoding.Unicode));
+			StringBuilder all = new StringBuilder();
+			for(int i = 1; i <= 3; i++) all.Append(File.ReadAllText(Path.Combine(pages, "Page " + i + ".txt"), Encoding.Unicode));
+			Assert.Equal(2000, all.ToString().Split('b').Length - 1);
+		}
+	}
+}
