@@ -5,6 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
+using Galsato.Mark.Ellatec.App;
 using Galsato.Mark.Ellatec.Libraries.PluginLibrary;
 using Xunit;
 
@@ -24,6 +25,7 @@ namespace Galsato.Mark.Ellatec.Tests
 		string temp;
 		WebStandIn.WebStandIn web;
 		string root;
+		MainForm main;
 		List<string> boxes = new List<string>();
 
 		public InternetNotesTests()
@@ -44,6 +46,8 @@ namespace Galsato.Mark.Ellatec.Tests
 
 		public void Dispose()
 		{
+			if (main != null)
+				main.Dispose();
 			web.Stop();
 			Directory.Delete(temp, true);
 		}
@@ -62,31 +66,29 @@ namespace Galsato.Mark.Ellatec.Tests
 		}
 
 		/// <summary>
-		/// The plugin, loaded from the plugin table as the main window does, on the stand-in iPod.
+		/// The plugin as the main window loads it from the plugin table, on the stand-in iPod,
+		/// shown.
 		/// </summary>
 		GenericPlugin Load(string Name)
 		{
-			foreach (DataRow dr in new Plugin().GetPluginTable().Rows)
-				if (dr["name"].ToString() == Name)
-				{
-					GenericPlugin plugin = (GenericPlugin)Assembly.LoadFrom(dr["assemblypath"].ToString()).CreateInstance(dr["classname"].ToString());
-					plugin.ProgressStart = delegate { };
-					plugin.ProgressUpdate = delegate { };
-					plugin.ProgressStop = delegate { };
-					plugin.MessageStart = delegate { };
-					plugin.MessageUpdate = delegate { };
-					plugin.MessageStop = delegate { };
-					plugin.GetProgressCancelled = delegate { return false; };
-					plugin.SetProgressCancelled = delegate { };
-					plugin.iPodDrive = root;
-					plugin.iPodMounted = true;
-					plugin.iPodChanged();
-					Form form = new Form();
-					form.Controls.Add(plugin);
-					form.Show();
-					return plugin;
-				}
-			throw new Exception(Name + " is not in the plugin table");
+			main = TestHost.OpenMainForm(root);
+			GenericPlugin plugin = TestHost.GetPlugin(main, Name);
+			// Its toolbar button brings it to the front.
+			main.GetType().GetMethod("ShowPlugin", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(main, new object[] { plugin });
+			Application.DoEvents();
+			return plugin;
+		}
+
+		/// <summary>
+		/// The main window's full sync, then its Remove All Data from iPod, checking the folder
+		/// fills and empties again.
+		/// </summary>
+		void FullSyncAndRemoveAll(string Folder, int Notes)
+		{
+			Answering(delegate { main.SynchronizeAll(); });
+			Assert.Equal(Notes, Directory.GetFiles(Folder, "*", SearchOption.AllDirectories).Length);
+			main.RemoveAllData();
+			Assert.False(Directory.Exists(Folder));
 		}
 
 		/// <summary>
@@ -217,6 +219,7 @@ namespace Galsato.Mark.Ellatec.Tests
 
 			Click(weather, "btnCleariPod", DialogResult.Yes);
 			Assert.False(Directory.Exists(folder));
+			FullSyncAndRemoveAll(folder, 2);
 			Assert.Equal(new string[] { "Confirm Delete", "Verify Clear Data" }, boxes.FindAll(delegate(string s) { return !s.StartsWith("Weather Location"); }).ToArray());
 		}
 
@@ -286,6 +289,7 @@ namespace Galsato.Mark.Ellatec.Tests
 
 			Click(horoscope, "btnCleariPod", DialogResult.Yes);
 			Assert.False(Directory.Exists(folder));
+			FullSyncAndRemoveAll(folder, 2);
 		}
 
 		[Fact]
@@ -352,6 +356,7 @@ namespace Galsato.Mark.Ellatec.Tests
 
 			Click(news, "btnCleariPod", DialogResult.Yes);
 			Assert.False(Directory.Exists(Notes("RSS News")));
+			FullSyncAndRemoveAll(Notes("RSS News"), 3);
 		}
 
 		static string[] Column(Control Plugin, int Column)
