@@ -93,7 +93,7 @@ namespace Rss
 		/// Reads an RFC 822 date ("Tue, 10 Jun 2003 04:00:00 GMT", zone GMT/UT/Z, US zones or +hhmm)
 		/// or an ISO 8601 date (dc:date); anything else is DateTime.MinValue.
 		/// </summary>
-		public static DateTime ParseDate(string Text)
+		private static DateTime ParseDate(string Text)
 		{
 			string s = Text.Trim();
 			if (s.Length == 0)
