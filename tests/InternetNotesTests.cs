@@ -71,7 +71,8 @@ namespace Galsato.Mark.Ellatec.Tests
 		/// </summary>
 		GenericPlugin Load(string Name)
 		{
-			main = TestHost.OpenMainForm(root);
+			Answering(delegate { main = TestHost.OpenMainForm(root); });
+			boxes.Clear();
 			GenericPlugin plugin = TestHost.GetPlugin(main, Name);
 			// Its toolbar button brings it to the front.
 			main.GetType().GetMethod("ShowPlugin", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(main, new object[] { plugin });
