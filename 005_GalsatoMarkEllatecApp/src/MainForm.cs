@@ -155,7 +155,9 @@ namespace Galsato.Mark.Ellatec.App
 			// tbrPlugins
 			// 
 			this.tbrPlugins.Appearance = System.Windows.Forms.ToolBarAppearance.Flat;
-			this.tbrPlugins.ButtonSize = new System.Drawing.Size(64, 56);
+			this.tbrPlugins.AutoSize = false;
+			this.tbrPlugins.ButtonSize = new System.Drawing.Size(72, 56);
+			this.tbrPlugins.Size = new System.Drawing.Size(760, 60);
 			this.tbrPlugins.ImageList = this.imlPlugins;
 			this.tbrPlugins.Name = "tbrPlugins";
 			this.tbrPlugins.ShowToolTips = true;
