@@ -517,7 +517,7 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 
 					if (file)
 					{
-						x= path.LastIndexOf("\\");
+						x= path.LastIndexOfAny(new char[] {'\\', '/'});
 						string filename = path.Substring(x+1);
 						
 						// The default Briefcase folder gets a subfolder named after the entry
@@ -569,7 +569,7 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 				foreach (string FileName in Directory.GetFiles(DirPath))
 					if (GetProgressCancelled() == false)
 					{
-						int index = FileName.LastIndexOf("\\");
+						int index = FileName.LastIndexOfAny(new char[] {'\\', '/'});
 						string Name = FileName.Substring(index+1);
 
 						string dir = "\\";
@@ -711,9 +711,9 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 					
 					bool file = File.Exists(FileName);
 					string desc;
-					int index = FileName.LastIndexOf("\\");
-					// Everything after the last backslash becomes the description. A path with no
-					// backslash, or one only at position 0, is used whole.
+					int index = FileName.LastIndexOfAny(new char[] {'\\', '/'});
+					// Everything after the last \ or / becomes the description. A path with no
+					// separator, or one only at position 0, is used whole.
 					if (index > 0)
 						desc = FileName.Substring(index+1);
 					else
