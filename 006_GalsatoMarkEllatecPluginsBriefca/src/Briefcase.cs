@@ -541,7 +541,7 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 						// Every expected file is recorded, whether copied or skipped, so that
 						// CleanDirectory keeps it.
 						DataRow dr1 = copiedFilesTable.NewRow();
-						dr1["pathfilename"] = pathfilename;
+						dr1["pathfilename"] = pathfilename.Replace('/', '\\');
 						copiedFilesTable.Rows.Add(dr1);
 					}
 					else
@@ -599,7 +599,7 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 						// This records the file as expected even when it was up to date, so the
 						// cleanup pass leaves it alone.
 						DataRow dr = copiedFilesTable.NewRow();
-						dr["pathfilename"] = newFileName;
+						dr["pathfilename"] = newFileName.Replace('/', '\\');
 						copiedFilesTable.Rows.Add(dr);
 					}
 				if (Recursive)
@@ -621,9 +621,9 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 			string[] fileNames = Directory.GetFiles(DirectoryName);
 			foreach (string FileName in fileNames)
 			{
-				// Single quotes are doubled because the path is embedded in a DataTable filter
-				// expression.
-				DataRow[] drs = copiedFilesTable.Select("pathfilename = '"+FileName.Replace("'", "''")+"'");
+				// Paths are compared with \ separators (a listing may give /). Single quotes are
+				// doubled because the path is embedded in a DataTable filter expression.
+				DataRow[] drs = copiedFilesTable.Select("pathfilename = '"+FileName.Replace('/', '\\').Replace("'", "''")+"'");
 				if (drs.GetLength(0) == 0)
 				{
 					try	{File.Delete(FileName);}
