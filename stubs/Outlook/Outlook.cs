@@ -149,7 +149,7 @@ namespace Outlook
 			XmlDocument doc = new XmlDocument();
 			doc.Load(StoreFile);
 			foreach (XmlElement e in doc.DocumentElement.SelectNodes("store"))
-				stores.Add(new MAPIFolder(e, this, e.GetAttribute("name"), ""));
+				stores.Add(new MAPIFolder(e, this, MAPIFolder.MakeID(e.GetAttribute("name")), ""));
 		}
 	}
 
@@ -194,14 +194,23 @@ namespace Outlook
 			name = e.GetAttribute("name");
 			parent = Parent;
 			storeID = StoreID;
-			// A folder's id is its path in the store unless the file gives one.
-			entryID = e.HasAttribute("entryid") ? e.GetAttribute("entryid") : ParentPath + "/" + name;
+			// A folder's id is made from its path in the store unless the file gives one.
+			string path = ParentPath + "/" + name;
+			entryID = e.HasAttribute("entryid") ? e.GetAttribute("entryid") : MakeID(path);
 			defaultItemType = e.HasAttribute("type") ? (OlItemType)Enum.Parse(typeof(OlItemType), e.GetAttribute("type")) : OlItemType.olMailItem;
 			foreach (XmlElement e2 in e.SelectNodes("folder"))
-				folders.Add(new MAPIFolder(e2, this, storeID, entryID));
+				folders.Add(new MAPIFolder(e2, this, storeID, path));
 			int n = 0;
 			foreach (XmlElement e2 in e.SelectNodes("task"))
-				items.Add(new TaskItem(e2, entryID + "/" + (++n).ToString()));
+				items.Add(new TaskItem(e2, MakeID(path + "/" + (++n).ToString())));
+		}
+
+		/// <summary>
+		/// An entry id in Outlook's form: hex digits.
+		/// </summary>
+		internal static string MakeID(string Path)
+		{
+			return BitConverter.ToString(System.Text.Encoding.UTF8.GetBytes(Path)).Replace("-", "");
 		}
 
 		public string Name { get { return name; } }
