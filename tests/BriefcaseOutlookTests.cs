@@ -17,12 +17,14 @@ namespace Galsato.Mark.Ellatec.Tests
 		#region helpers
 
 		/// <summary>
-		/// Forgets the briefcase list, the ticked task folders and both plugins' settings.
+		/// Forgets the briefcase list, the ticked task folders and both plugins' settings; no sync
+		/// starts when the main window finds the iPod.
 		/// </summary>
 		private static void Reset()
 		{
 			foreach(string f in new string[] { "Briefcase.xml", "CheckedFolders_olTaskItem.xml" }) File.Delete(Path.Combine(Application.UserAppDataPath, f));
 			SettingsDB s = new SettingsDB();
+			s.Set(Application.ProductName, "SyncOnDock", "False");
 			s.Set("Briefcase", "RemoveMissingFiles", "False");
 			foreach(string key in new string[] { "IncludeCompletedTasks", "SingleTaskFiles", "AppendDate" }) s.Set("Outlook Task", key, "False");
 		}
@@ -153,8 +155,8 @@ namespace Galsato.Mark.Ellatec.Tests
 				Click(briefcase, "btnRemove");
 				Assert.Equal(2, list.Items.Count);
 
-				// The full sync also runs Outlook Tasks, which has no folder ticked and says so.
-				Answer(DialogResult.OK);
+				// Outlook Tasks, with no folder ticked, is left out of the full sync (Tools > Plugins).
+				TestHost.GetPlugin(form, "OutlookTask").IncludeInFullSync = false;
 				form.SynchronizeAll();
 				Assert.False(Directory.Exists(Path.Combine(bc, "b.txt")));
 				Assert.Equal("alpha", File.ReadAllText(Path.Combine(bc, "a.txt", "a.txt")));
@@ -274,6 +276,7 @@ namespace Galsato.Mark.Ellatec.Tests
 				TestHost.Find<CheckBox>(settings, "chkSingleFiles").Checked = true;
 				Click(settings, "btnOK");
 
+				tasks.IncludeInFullSync = true;
 				form.SynchronizeAll();
 				Assert.False(File.Exists(Path.Combine(root, "Calendars", "Tasks_" + Application.ProductName + ".ics")));
 				string[] files = Directory.GetFiles(Path.Combine(root, "Calendars", Application.ProductName, "Tasks", "Personal Folders", "Tasks"), "*.ics");
