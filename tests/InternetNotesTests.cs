@@ -50,6 +50,8 @@ namespace Galsato.Mark.Ellatec.Tests
 				main.Dispose();
 			web.Stop();
 			Directory.Delete(temp, true);
+			foreach (string db in new string[] { "Weather Channel.xml", "Horoscope.xml", "RSS News.xml" })
+				File.Delete(Path.Combine(Application.UserAppDataPath, db));
 		}
 
 		#region Helpers

@@ -40,14 +40,20 @@ namespace Galsato.Mark.Ellatec.Tests
 
 		/// <summary>
 		/// Opens the main window on the iPod at Root (saved as the iPodDrive setting) with every
-		/// installed plugin loaded.
+		/// installed plugin loaded, no sync on dock, and Outlook Tasks (which asks for its task
+		/// folders first) left out of the full sync.
 		/// </summary>
 		public static MainForm OpenMainForm(string Root)
 		{
 			BeginBehindTrial();
 			new SettingsDB().Set(Application.ProductName, "iPodDrive", Root);
+			new SettingsDB().Set(Application.ProductName, "SyncOnDock", "False");
 			Plugin p = new Plugin();
-			foreach(DataRow dr in p.GetPluginTable().Rows) dr["load"] = true;
+			foreach(DataRow dr in p.GetPluginTable().Rows)
+			{
+				dr["load"] = true;
+				dr["sync"] = dr["name"].ToString() != "OutlookTask";
+			}
 			p.SavePluginTable();
 
 			MainForm form = new MainForm();

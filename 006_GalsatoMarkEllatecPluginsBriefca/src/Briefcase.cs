@@ -517,7 +517,7 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 
 					if (file)
 					{
-						x= path.LastIndexOf("\\");
+						x= path.LastIndexOfAny(new char[] {'\\', '/'});
 						string filename = path.Substring(x+1);
 						
 						// The default Briefcase folder gets a subfolder named after the entry
@@ -541,7 +541,7 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 						// Every expected file is recorded, whether copied or skipped, so that
 						// CleanDirectory keeps it.
 						DataRow dr1 = copiedFilesTable.NewRow();
-						dr1["pathfilename"] = pathfilename;
+						dr1["pathfilename"] = pathfilename.Replace('/', '\\');
 						copiedFilesTable.Rows.Add(dr1);
 					}
 					else
@@ -569,7 +569,7 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 				foreach (string FileName in Directory.GetFiles(DirPath))
 					if (GetProgressCancelled() == false)
 					{
-						int index = FileName.LastIndexOf("\\");
+						int index = FileName.LastIndexOfAny(new char[] {'\\', '/'});
 						string Name = FileName.Substring(index+1);
 
 						string dir = "\\";
@@ -599,7 +599,7 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 						// This records the file as expected even when it was up to date, so the
 						// cleanup pass leaves it alone.
 						DataRow dr = copiedFilesTable.NewRow();
-						dr["pathfilename"] = newFileName;
+						dr["pathfilename"] = newFileName.Replace('/', '\\');
 						copiedFilesTable.Rows.Add(dr);
 					}
 				if (Recursive)
@@ -621,9 +621,9 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 			string[] fileNames = Directory.GetFiles(DirectoryName);
 			foreach (string FileName in fileNames)
 			{
-				// Single quotes are doubled because the path is embedded in a DataTable filter
-				// expression.
-				DataRow[] drs = copiedFilesTable.Select("pathfilename = '"+FileName.Replace("'", "''")+"'");
+				// Paths are compared with \ separators (a listing may give /). Single quotes are
+				// doubled because the path is embedded in a DataTable filter expression.
+				DataRow[] drs = copiedFilesTable.Select("pathfilename = '"+FileName.Replace('/', '\\').Replace("'", "''")+"'");
 				if (drs.GetLength(0) == 0)
 				{
 					try	{File.Delete(FileName);}
@@ -711,9 +711,9 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 					
 					bool file = File.Exists(FileName);
 					string desc;
-					int index = FileName.LastIndexOf("\\");
-					// Everything after the last backslash becomes the description. A path with no
-					// backslash, or one only at position 0, is used whole.
+					int index = FileName.LastIndexOfAny(new char[] {'\\', '/'});
+					// Everything after the last \ or / becomes the description. A path with no
+					// separator, or one only at position 0, is used whole.
 					if (index > 0)
 						desc = FileName.Substring(index+1);
 					else
