@@ -216,6 +216,24 @@ namespace Galsato.Mark.Ellatec.Tests
 			Assert.Empty(Notes("Scoot"));
 		}
 
+		[Fact]
+		public void Scoot_Sync_FilmWithoutShowtimesCell_EndsThePageAndKeepsTheFilmsBefore()
+		{
+			GenericPlugin plugin = Open("ShowtimesScoot");
+			Serve("http://www.scoot.co.uk/cinemafinder/cinemas.asp?a=LON", "scoot-cinemas.html");
+			Serve(string.Format(ScootTimes, "1001"), "scoot-times-nocell.html");
+			Serve(string.Format(ScootTimes, "1002"), "scoot-times.html");
+			AddTheaters(plugin, "txtLocationName", "London", "txtLocationCode", "LON");
+
+			Answering(new Hashtable(), delegate { Click(plugin, "btnSync"); });
+
+			Assert.Empty(dialogs);
+			SortedList notes = Notes("Scoot");
+			Assert.Equal(new string[] {
+				"By Cinema/Curzon Soho/Shrek 2.txt", "By Cinema/Curzon Soho/Troy.txt", "By Cinema/Odeon Leicester Square/Troy.txt",
+				"By Movie/Shrek 2/Curzon Soho.txt", "By Movie/Troy/Curzon Soho.txt", "By Movie/Troy/Odeon Leicester Square.txt"}, new ArrayList(notes.Keys).ToArray());
+		}
+
 		#endregion
 
 		#region Tribute

@@ -636,7 +636,9 @@ namespace Galsato.Mark.Ellatec.Plugins.ShowtimesScootPlugin
 										}
 										catch
 										{
-											// skip errors
+											// skip errors; a film whose cells are missing leaves iFind at -1,
+											// which would start the page over, so it ends the page
+											bDone = (iFind == -1);
 										}
 									}
 									else
