@@ -283,6 +283,34 @@ namespace Galsato.Mark.Ellatec.Tests
 			Assert.Contains("Rating:   14A\r\n\r\nShowtime: 6:45 9:50", (string)notes[Date(1) + "/By Movie/Troy/Rainbow Cinemas.txt"]);
 		}
 
+		[Fact]
+		public void Tribute_Sync_ProvinceOnlyInCanadianCulture_AsksForCaseType1AndTheDateAsMMddyyyy()
+		{
+			GenericPlugin plugin = Open("ShowtimesTribute");
+			Serve("http://tribute.ca/showtimes/theatres.asp?province=Ontario&city=", "tribute-theatres.html");
+			ServeTribute("1", "", "Galaxy+Cinemas+London", "tribute-times.html");
+			ServeTribute("1", "", "Rainbow+Cinemas", "tribute-noresults.html");
+			AddTheaters(plugin, "cboProvince", "Ontario", "txtCity", "");
+
+			System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-CA");
+			try
+			{
+				Answering(new Hashtable(), delegate { Click(plugin, "btnSync"); });
+
+				Assert.Empty(dialogs);
+				SortedList notes = Notes("Tribute");
+				Assert.Equal(8, notes.Count);
+				Assert.DoesNotContain("City:", (string)notes[Date(0) + "/By Theatre/Galaxy Cinemas London/Troy.txt"]);
+				Assert.True(notes.ContainsKey(Date(1) + "/By Movie/Shrek 2/Galaxy Cinemas London.txt"));
+				foreach(string key in notes.Keys) Assert.Contains("Galaxy Cinemas London", key);
+			}
+			finally
+			{
+				System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+			}
+		}
+
 		#endregion
 
 		#region Yahoo

@@ -487,7 +487,7 @@ namespace Galsato.Mark.Ellatec.Plugins.ShowtimesTributePlugin
 							sUrl = "http://tribute.ca/showtimes/fullSearchAction.asp?caseTypes=" + type + "&province=" + row["province"].ToString() + 
 								"&city=" + city +
 								"&theatre=" + HttpUtility.UrlEncode(row["name"].ToString().Replace("'", "''")) + "&movies=NA" +
-								"&dates=" + day.ToString("MM/dd/yyyy");
+								"&dates=" + day.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
 							strHTML = il.WebDownloadToString(sUrl);
 							// A download failure is returned as a string starting with "ERROR:"
 							// and is only logged; the other days and theaters are still fetched.
