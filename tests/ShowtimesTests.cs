@@ -45,32 +45,30 @@ namespace Galsato.Mark.Ellatec.Tests
 		public void Dispose()
 		{
 			if(main != null) main.Dispose();
+			DeleteLists();
 		}
 
 		#region helpers
 
 		/// <summary>
-		/// Opens the main window with the showtimes plugins loaded on a new stand-in iPod, their saved
-		/// theater lists emptied first, and returns the named plugin, shown.
+		/// Opens the main window with every plugin loaded on a new stand-in iPod, the showtimes
+		/// plugins' saved theater lists emptied first, and returns the named plugin, shown.
 		/// </summary>
 		GenericPlugin Open(string name)
 		{
+			DeleteLists();
+			root = TestHost.NewiPod();
+			Answering(new Hashtable(), delegate { main = TestHost.OpenMainForm(root); });
+			dialogs.Clear();
+			GenericPlugin plugin = TestHost.GetPlugin(main, name);
+			// its toolbar button brings it to the front
+			main.GetType().GetMethod("ShowPlugin", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(main, new object[] {plugin});
+			return plugin;
+		}
+
+		static void DeleteLists()
+		{
 			foreach(string site in new string[] {"Scoot", "Tribute", "Yahoo"}) File.Delete(Path.Combine(Application.UserAppDataPath, "Showtimes " + site + ".xml"));
-			root = StandIniPod.StandIniPod.Create(Path.Combine(Pages, "ipod-" + Guid.NewGuid().ToString("N")), "Test iPod", "M9282");
-			new SettingsDB().Set(Application.ProductName, "iPodDrive", root);
-			AppMain.IsTrial = true;
-			Plugin table = new Plugin();
-			foreach(DataRow dr in table.GetPluginTable().Rows) dr["load"] = dr["name"].ToString().StartsWith("Showtimes");
-			table.SavePluginTable();
-			main = new MainForm();
-			main.Show();
-			foreach(GenericPlugin plugin in main.plugins)
-			{
-				// shown as its toolbar button shows it
-				plugin.Visible = (plugin.Name == name);
-			}
-			foreach(GenericPlugin plugin in main.plugins) if(plugin.Name == name) return plugin;
-			throw new Exception(name + " not loaded");
 		}
 
 		/// <summary>
@@ -84,8 +82,8 @@ namespace Galsato.Mark.Ellatec.Tests
 		}
 
 		/// <summary>
-		/// Answers each dialog that opens while the action runs: the handler for its type fills it in
-		/// and closes it; any other dialog (a message box) is closed. Each dialog's caption, and a
+		/// Answers each dialog that opens while the action runs: the handler for its type or caption
+		/// fills it in and closes it; any other dialog (a message box) is closed. Each dialog's caption, and a
 		/// message box's text, is kept in dialogs.
 		/// </summary>
 		void Answering(Hashtable handlers, Action action)
@@ -97,11 +95,11 @@ namespace Galsato.Mark.Ellatec.Tests
 			{
 				foreach(Form f in Application.OpenForms)
 				{
-					if(f == main || !f.Visible || seen.Contains(f)) continue;
+					if(!f.Modal || !f.Visible || seen.Contains(f)) continue;
 					seen.Add(f);
 					System.Reflection.FieldInfo text = f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 					dialogs.Add(f.Text + (text == null ? "" : ": " + text.GetValue(f)));
-					Action<Form> handler = (Action<Form>)handlers[f.GetType().Name];
+					Action<Form> handler = (Action<Form>)(handlers[f.GetType().Name] ?? handlers[f.Text]);
 					if(handler != null) handler(f); else f.Close();
 					return;
 				}
@@ -115,6 +113,13 @@ namespace Galsato.Mark.Ellatec.Tests
 			{
 				timer.Stop();
 			}
+		}
+
+		static Hashtable Answer(string caption, DialogResult result)
+		{
+			Hashtable handlers = new Hashtable();
+			handlers[caption] = (Action<Form>)delegate(Form f) { f.DialogResult = result; };
+			return handlers;
 		}
 
 		static Control Find(Control parent, string name)
@@ -199,9 +204,9 @@ namespace Galsato.Mark.Ellatec.Tests
 			Serve(string.Format(ScootTimes, "1002"), "scoot-times.html");
 			AddTheaters(plugin, "txtLocationName", "London", "txtLocationCode", "LON");
 
+			// the other plugins sync too, and may show their own boxes
 			Answering(new Hashtable(), delegate { main.SynchronizeAll(); });
 
-			Assert.Empty(dialogs);
 			SortedList notes = Notes("Scoot");
 			Assert.Equal(new string[] {
 				"By Cinema/Curzon Soho/Shrek 2.txt", "By Cinema/Curzon Soho/Troy.txt",
@@ -214,6 +219,25 @@ namespace Galsato.Mark.Ellatec.Tests
 
 			main.RemoveAllData();
 			Assert.Empty(Notes("Scoot"));
+		}
+
+		[Fact]
+		public void Scoot_Remove_DropsTheSelectedCinemaFromTheSavedList()
+		{
+			GenericPlugin plugin = Open("ShowtimesScoot");
+			Serve("http://www.scoot.co.uk/cinemafinder/cinemas.asp?a=LON", "scoot-cinemas.html");
+			AddTheaters(plugin, "txtLocationName", "London", "txtLocationCode", "LON");
+			ListView items = (ListView)Find(plugin, "lvwItems");
+			items.Items[0].Selected = true;
+
+			Answering(Answer("Confirm Delete", DialogResult.Yes), delegate { Click(plugin, "btnRemove"); });
+
+			Assert.Equal(1, items.Items.Count);
+			Assert.Equal("Curzon Soho", items.Items[0].SubItems[3].Text);
+			DataSet ds = new DataSet();
+			ds.ReadXml(Path.Combine(Application.UserAppDataPath, "Showtimes Scoot.xml"));
+			Assert.Equal(new object[] {2, true, "1002", "Curzon Soho", "London", "LON"}, ds.Tables[0].Rows[0].ItemArray);
+			Assert.Equal(1, ds.Tables[0].Rows.Count);
 		}
 
 		[Fact]
@@ -281,6 +305,31 @@ namespace Galsato.Mark.Ellatec.Tests
 				"Province: Ontario\r\n\r\nCity:     London\r\n\r\nMovie:    Shrek 2\r\n\r\nRating:   G\r\n\r\nShowtime: 1:00 3:15 7:00\r\n\r\n",
 				notes[today + "/By Theatre/Galaxy Cinemas London/Shrek 2.txt"]);
 			Assert.Contains("Rating:   14A\r\n\r\nShowtime: 6:45 9:50", (string)notes[Date(1) + "/By Movie/Troy/Rainbow Cinemas.txt"]);
+		}
+
+		[Fact]
+		public void Tribute_Settings_ByTheatreForOneDay_SyncWritesOnlyThat()
+		{
+			GenericPlugin plugin = Open("ShowtimesTribute");
+			Serve("http://tribute.ca/showtimes/theatres.asp?province=Ontario&city=London", "tribute-theatres.html");
+			ServeTribute("3", "London", "Galaxy+Cinemas+London", "tribute-times.html");
+			ServeTribute("3", "London", "Rainbow+Cinemas", "tribute-times.html");
+			AddTheaters(plugin, "cboProvince", "Ontario", "txtCity", "London");
+			Hashtable handlers = new Hashtable();
+			handlers["Settings"] = (Action<Form>)delegate(Form f)
+			{
+				((RadioButton)Find(f, "radTheater")).Checked = true;
+				((NumericUpDown)Find(f, "nudDays")).Value = 1;
+				Click(f, "btnOK");
+			};
+
+			Answering(handlers, delegate { Click(plugin, "btnSettings"); });
+			Answering(new Hashtable(), delegate { Click(plugin, "btnSync"); });
+
+			Assert.Equal("T", new SettingsDB().Get("Movies - Tribute", "Orgnization", ""));
+			Assert.Equal(new string[] {
+				Date(0) + "/Galaxy Cinemas London/Shrek 2.txt", Date(0) + "/Galaxy Cinemas London/Troy.txt",
+				Date(0) + "/Rainbow Cinemas/Shrek 2.txt", Date(0) + "/Rainbow Cinemas/Troy.txt"}, new ArrayList(Notes("Tribute").Keys).ToArray());
 		}
 
 		[Fact]
@@ -357,6 +406,31 @@ namespace Galsato.Mark.Ellatec.Tests
 				"Location: 3200 Grand Ave, Oakland, CA\r\n\r\nMovie:    Shrek 2\r\n\r\nRating:   PG\r\n\r\nRun Time: 1 hr. 32 min.\r\n\r\n" +
 				"Showtime: 12:00pm, 5:00pm\r\n\r\n", notes[Date(0) + "/By Theatre/Grand Lake Theatre/Shrek 2.txt"]);
 			Assert.Contains("Rating:   R\r\n\r\nRun Time: 2 hr. 43 min.\r\n\r\nShowtime: 1:00pm, 7:30pm", (string)notes[Date(1) + "/By Movie/Troy/Parkway Speakeasy Theater.txt"]);
+
+			Answering(Answer("Verify Clear Data", DialogResult.Yes), delegate { Click(plugin, "btnCleariPod"); });
+			Assert.Empty(Notes("Yahoo"));
+		}
+
+		[Fact]
+		public void Yahoo_Sync_UnknownTheaterIsReported_NotRatedKept_FilmWithoutRatingDropped()
+		{
+			GenericPlugin plugin = Open("ShowtimesYahoo");
+			Serve("http://movies.yahoo.com/showtimes/theaters?z=94612", "yahoo-theaters.html");
+			ServeYahoo("4519", "yahoo-times-rules.html");
+			ServeYahoo("4520", "yahoo-unknown.html");
+			AddTheaters(plugin, "txtZipCode", "94612", "txtDescription", "Oakland");
+
+			Answering(new Hashtable(), delegate { Click(plugin, "btnSync"); });
+
+			Assert.Equal(new object[] {
+				"Movie List Unavailable: Movie information not available for theater code 4520",
+				"Movie List Unavailable: Movie information not available for theater code 4520"}, dialogs.ToArray());
+			SortedList notes = Notes("Yahoo");
+			Assert.Equal(8, notes.Count);
+			Assert.Contains("Movie:    Metropolis\r\n\r\nRating:   Not Rated\r\n\r\nRun Time: 1 hr. 54 min.\r\n\r\nShowtime: 2:00pm",
+				(string)notes[Date(0) + "/By Theatre/Grand Lake Theatre/Metropolis.txt"]);
+			Assert.Contains("Rating:   R\r\n\r\nRun Time: \r\n\r\nShowtime: 1:00pm, 7:30pm", (string)notes[Date(1) + "/By Movie/Troy/Grand Lake Theatre.txt"]);
+			foreach(string key in notes.Keys) Assert.DoesNotContain("Short Film Festival", key);
 		}
 
 		#endregion
