@@ -518,10 +518,10 @@ namespace Galsato.Mark.Ellatec.Plugins.ShowtimesYahooPlugin
 															if (X != -1 && X < NextMovie)
 															{
 																// The rating ends at the next comma, or at the next
-																// "<br>" if no comma comes before the next movie.
-																// Substring skips the five characters of "Rated".
+																// "<br>" if no comma comes before it (a film with no
+																// run time). Substring skips the five characters of "Rated".
 																EndPos = strMovies.IndexOf(",", X);
-																if (EndPos == -1 || EndPos > NextMovie)
+																if (EndPos == -1 || EndPos > NextMovie || EndPos > strMovies.IndexOf("<br>", X))
 																	EndPos = strMovies.IndexOf("<br>", X);
 																string rating;
 																if (NotRated)
