@@ -83,8 +83,8 @@ namespace Galsato.Mark.Ellatec.Tests
 
 		/// <summary>
 		/// Answers each dialog that opens while the action runs: the handler for its type or caption
-		/// fills it in and closes it; any other dialog (a message box) is closed. Each dialog's caption, and a
-		/// message box's text, is kept in dialogs.
+		/// fills it in and closes it; any other dialog (a message box) is closed. Each dialog's
+		/// caption, and a message box's text, is kept in dialogs.
 		/// </summary>
 		void Answering(Hashtable handlers, Action action)
 		{
@@ -122,14 +122,9 @@ namespace Galsato.Mark.Ellatec.Tests
 			return handlers;
 		}
 
-		static Control Find(Control parent, string name)
-		{
-			return parent.Controls.Find(name, true)[0];
-		}
-
 		static void Click(Control parent, string name)
 		{
-			((Button)Find(parent, name)).PerformClick();
+			TestHost.Find<Button>(parent, name).PerformClick();
 		}
 
 		/// <summary>
@@ -141,18 +136,18 @@ namespace Galsato.Mark.Ellatec.Tests
 			Hashtable handlers = new Hashtable();
 			handlers["SearchParameters"] = (Action<Form>)delegate(Form f)
 			{
-				for(int i = 0; i < values.Length; i += 2) Find(f, values[i]).Text = values[i + 1];
+				for(int i = 0; i < values.Length; i += 2) TestHost.Find<Control>(f, values[i]).Text = values[i + 1];
 				Click(f, "btnOK");
 			};
 			handlers["TheaterList"] = (Action<Form>)delegate(Form f)
 			{
-				foreach(ListViewItem item in ((ListView)Find(f, "lvwTheaters")).Items) item.Checked = true;
+				foreach(ListViewItem item in TestHost.Find<ListView>(f, "lvwTheaters").Items) item.Checked = true;
 				Click(f, "btnOK");
 			};
 			Answering(handlers, delegate { Click(plugin, "btnAdd"); });
 			Assert.Equal(2, dialogs.Count);
 			dialogs.Clear();
-			foreach(ListViewItem item in ((ListView)Find(plugin, "lvwItems")).Items) item.Checked = true;
+			foreach(ListViewItem item in TestHost.Find<ListView>(plugin, "lvwItems").Items) item.Checked = true;
 		}
 
 		/// <summary>
@@ -227,7 +222,7 @@ namespace Galsato.Mark.Ellatec.Tests
 			GenericPlugin plugin = Open("ShowtimesScoot");
 			Serve("http://www.scoot.co.uk/cinemafinder/cinemas.asp?a=LON", "scoot-cinemas.html");
 			AddTheaters(plugin, "txtLocationName", "London", "txtLocationCode", "LON");
-			ListView items = (ListView)Find(plugin, "lvwItems");
+			ListView items = TestHost.Find<ListView>(plugin, "lvwItems");
 			items.Items[0].Selected = true;
 
 			Answering(Answer("Confirm Delete", DialogResult.Yes), delegate { Click(plugin, "btnRemove"); });
@@ -318,8 +313,8 @@ namespace Galsato.Mark.Ellatec.Tests
 			Hashtable handlers = new Hashtable();
 			handlers["Settings"] = (Action<Form>)delegate(Form f)
 			{
-				((RadioButton)Find(f, "radTheater")).Checked = true;
-				((NumericUpDown)Find(f, "nudDays")).Value = 1;
+				TestHost.Find<RadioButton>(f, "radTheater").Checked = true;
+				TestHost.Find<NumericUpDown>(f, "nudDays").Value = 1;
 				Click(f, "btnOK");
 			};
 
