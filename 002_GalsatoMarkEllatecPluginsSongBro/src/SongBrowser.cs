@@ -119,7 +119,7 @@ namespace Galsato.Mark.Ellatec.Plugins.SongBrowserPlugin
 			this.btnActions = new System.Windows.Forms.Button();
 			this.splSplitter = new System.Windows.Forms.Splitter();
 			this.ctxActions = new System.Windows.Forms.ContextMenu();
-			this.grdSongs = new Galsato.Mark.Ellatec.Libraries.PluginLibrary.MyDataGrid();
+			this.grdSongs = new Galsato.Mark.Ellatec.Plugins.SongBrowserPlugin.MyDataGrid();
 			this.dataGridTableStyle1 = new System.Windows.Forms.DataGridTableStyle();
 			this.colIndex = new System.Windows.Forms.DataGridTextBoxColumn();
 			this.colSelectedA = new System.Windows.Forms.DataGridBoolColumn();
@@ -1175,6 +1175,7 @@ namespace Galsato.Mark.Ellatec.Plugins.SongBrowserPlugin
 				CL.Close+=new CloseDelegate(ActionPlugin_Close);
 				CL.SongTable = SelectedSongsTable;
 				CL.GetProgressCancelled+=new GetProgressCancelledDelegate(this.GetProgressCancelled);
+				CL.SetProgressCancelled+=new SetProgressCancelledDelegate(this.SetProgressCancelled);
 				actionPlugin.ClientSize = CL.Size;
 				actionPlugin.Text = CL.Caption;
 				actionPlugin.ShowDialog();
