@@ -1,8 +1,8 @@
 // Stand-in for the music part of an iPod's disk (part of the stand-in iPod tool): writes the songs' files
 // under iPod_Control/Music/Fxx/ and the iTunesDB database that iTunes writes when it syncs an iPod: a
 // master playlist of all songs and one playlist per name given in the songs' Playlists. A song's file is
-// a copy of the file named in the list, or, when none is named, a placeholder of the given size holding
-// only an ID3 tag with the song's title, artist, album and genre.
+// a copy of the file named in the list, or, when none is named or it is not found, a placeholder of the
+// given size and the named file's type holding only an ID3 tag with the song's title, artist, album and genre.
 using System;
 using System.Collections;
 using System.IO;
@@ -18,7 +18,7 @@ namespace StandIniPod
 		public string Title = "", Artist = "", Album = "", Genre = "";
 
 		/// <summary>
-		/// The music file to copy; empty for a placeholder file.
+		/// The music file to copy; empty (an .mp3) or not found for a placeholder file.
 		/// </summary>
 		public string File = "";
 
@@ -95,7 +95,7 @@ namespace StandIniPod
 				string folder = "F" + (i % 20).ToString("00");
 				string fileName = FourLetters(100 + i) + ext;
 				string target = Path.Combine(Path.Combine(music, folder), fileName);
-				if(s.File.Length > 0) System.IO.File.Copy(s.File, target, true);
+				if(System.IO.File.Exists(s.File)) System.IO.File.Copy(s.File, target, true);
 				else WritePlaceholder(target, s);
 				int size = s.Size > 0 ? s.Size : (int)new FileInfo(target).Length;
 				paths[i] = ":iPod_Control:Music:" + folder + ":" + fileName;
