@@ -1,9 +1,10 @@
 // Stand-in for an iPod's disk: there is no iPod on this machine. This tool lays out the folders and
-// files a docked iPod shows (iPod_Control/Device/SysInfo, iPod_Control/iTunes/DeviceInfo, Notes,
-// Contacts, Calendars) in a folder, and points the application's "iPodDrive" setting at it so that
-// the main window finds it. Usage: StandIniPod <folder> [name] [model number] [song list .csv]
-// (the songs part is in Songs.cs)
+// files a docked iPod shows (iPod_Control/Device/SysInfo, iPod_Control/iTunes/DeviceInfo, an empty
+// iPod_Control/iTunes/iTunesDB, Notes, Contacts, Calendars) in a folder, and points the application's
+// "iPodDrive" setting at it so that the main window finds it; with a song list it also puts those songs
+// on it (Songs.cs). Usage: StandIniPod <folder> [name] [model number] [song list .csv]
 using System;
+using System.Collections;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -51,6 +52,8 @@ namespace StandIniPod
 				bw.Write(Name.ToCharArray());
 				bw.Write(new byte[1536 - 2 - Name.Length * 2]);
 			}
+			// iTunes writes a database on every iPod it sets up, with no songs until the first sync.
+			AddSongs(root, Name, new ArrayList());
 			return root;
 		}
 
