@@ -4,7 +4,9 @@
 // application objects see the same library and a run can be checked afterwards. The file is named by the
 // environment variable ITUNES_LIBRARY, else it is "iTunes Library.xml" in the folder "iTunes" of the user's
 // application data. A file added to a playlist gets its name, artist, album and genre from the file's ID3
-// (version 2.3/2.4) text tags, or its file name when there are none.
+// (version 2.3/2.4) text tags, or its file name when there are none. A conversion copies the file, with the
+// current encoder's extension, into the folder "iTunes Music" beside the library file and adds the copy as
+// a new track: nothing is re-encoded.
 using System;
 using System.Collections;
 using System.Data;
@@ -19,6 +21,9 @@ namespace iTunesLib
 	public class iTunesAppClass : iTunesApp
 	{
 		public const string LibraryPlaylistName = "Library";
+
+		private static EncoderItem[] encoders = new EncoderItem[] { new EncoderItem("AAC", ".m4a"), new EncoderItem("MP3", ".mp3"), new EncoderItem("WAV", ".wav") };
+		private static EncoderItem currentEncoder = encoders[1];
 
 		public iTunesAppClass()
 		{
@@ -49,6 +54,20 @@ namespace iTunesLib
 			get { return new LibrarySourceItem(); }
 		}
 
+		/// <summary>
+		/// The encoder conversions use, for the life of the process; MP3 at first.
+		/// </summary>
+		public IITEncoder CurrentEncoder
+		{
+			get { return currentEncoder; }
+			set { currentEncoder = (EncoderItem)value; }
+		}
+
+		public IITEncoderCollection Encoders
+		{
+			get { return new EncoderCollection(encoders); }
+		}
+
 		#endregion
 
 		#region Methods
@@ -61,6 +80,34 @@ namespace iTunesLib
 			pl.Rows.Add(new object[] { id, PlaylistName });
 			Save(ds);
 			return new UserPlaylistItem(id);
+		}
+
+		/// <summary>
+		/// Copies the file, with the current encoder's extension, into "iTunes Music" beside the library
+		/// file and adds the copy to the library; done at once. A missing file gives null.
+		/// </summary>
+		public IITConvertOperationStatus ConvertFile2(string FilePath)
+		{
+			if(!File.Exists(FilePath)) return null;
+			string folder = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(LibraryFile)), "iTunes Music");
+			Directory.CreateDirectory(folder);
+			string name = Path.GetFileNameWithoutExtension(FilePath);
+			string target = Path.Combine(folder, name + currentEncoder.Extension);
+			for(int n = 1; File.Exists(target); n++) target = Path.Combine(folder, name + " " + n + currentEncoder.Extension);
+			File.Copy(FilePath, target);
+			DataSet ds = Load();
+			int trackID = AddTrack(ds, target);
+			Save(ds);
+			TrackCollection converted = new TrackCollection();
+			converted.Add(new TrackItem(ds.Tables["track"].Select("id = " + trackID)[0]));
+			return new OperationStatus(converted);
+		}
+
+		/// <summary>
+		/// Nothing plays, so there is nothing to stop.
+		/// </summary>
+		public void Stop()
+		{
 		}
 
 		/// <summary>
@@ -199,7 +246,9 @@ namespace iTunesLib
 			foreach(DataRow r in ds.Tables["track"].Rows)
 			{
 				if(playlistID != 0 && ds.Tables["playlisttrack"].Select("playlistid = " + playlistID + " AND trackid = " + r["id"]).Length == 0) continue;
-				if(r["name"].ToString().ToLower().IndexOf(SearchText.ToLower()) > -1) found.Add(new TrackItem(r));
+				string text = r["name"].ToString();
+				if(SearchFields == ITPlaylistSearchField.ITPlaylistSearchFieldVisible) text += "\n" + r["album"] + "\n" + r["artist"] + "\n" + r["genre"];
+				if(text.ToLower().IndexOf(SearchText.ToLower()) > -1) found.Add(new TrackItem(r));
 			}
 			return found;
 		}
@@ -230,19 +279,63 @@ namespace iTunesLib
 			added.Add(new TrackItem(ds.Tables["track"].Select("id = " + trackID)[0]));
 			return new OperationStatus(added);
 		}
+
+		public IITTrackCollection Tracks
+		{
+			get
+			{
+				DataSet ds = iTunesAppClass.Load();
+				TrackCollection tracks = new TrackCollection();
+				foreach(DataRow pt in ds.Tables["playlisttrack"].Select("playlistid = " + playlistID))
+				{
+					DataRow[] r = ds.Tables["track"].Select("id = " + pt["trackid"]);
+					if(r.Length > 0) tracks.Add(new TrackItem(r[0]));
+				}
+				return tracks;
+			}
+		}
 	}
 
 	internal class TrackCollection : ArrayList, IITTrackCollection
 	{
+		IITTrack IITTrackCollection.this[int Index]
+		{
+			get { return (IITTrack)this[Index - 1]; }
+		}
+	}
+
+	/// <summary>
+	/// An encoder and the extension of the files it makes.
+	/// </summary>
+	internal class EncoderItem : IITEncoder
+	{
+		private string format;
+		internal string Extension;
+
+		public EncoderItem(string Format, string FileExtension)
+		{
+			format = Format;
+			Extension = FileExtension;
+		}
+
+		public string Name { get { return format + " Encoder"; } }
+		public string Format { get { return format; } }
+	}
+
+	internal class EncoderCollection : ArrayList, IITEncoderCollection
+	{
+		public EncoderCollection(ICollection Encoders) : base(Encoders)
+		{
+		}
 	}
 
 	/// <summary>
 	/// A track; setting the rating or play count writes the library file.
 	/// </summary>
-	internal class TrackItem : IITTrack
+	internal class TrackItem : IITFileOrCDTrack
 	{
 		private int trackID;
-		private string name, album, artist;
+		private string name, album, artist, genre, location;
 
 		public TrackItem(DataRow r)
 		{
@@ -250,13 +343,25 @@ namespace iTunesLib
 			name = r["name"].ToString();
 			album = r["album"].ToString();
 			artist = r["artist"].ToString();
+			genre = r["genre"].ToString();
+			location = r["location"].ToString();
 		}
 
 		public string Name { get { return name; } }
 		public string Album { get { return album; } }
 		public string Artist { get { return artist; } }
+		public string Genre { get { return genre; } }
+		public string Location { get { return location; } }
 		public int Rating { get { return Convert.ToInt32(Get("rating")); } set { Set("rating", value); } }
 		public int PlayedCount { get { return Convert.ToInt32(Get("playedcount")); } set { Set("playedcount", value); } }
+
+		public void Delete()
+		{
+			DataSet ds = iTunesAppClass.Load();
+			foreach(DataRow r in ds.Tables["playlisttrack"].Select("trackid = " + trackID)) r.Delete();
+			foreach(DataRow r in ds.Tables["track"].Select("id = " + trackID)) r.Delete();
+			iTunesAppClass.Save(ds);
+		}
 
 		private object Get(string Column)
 		{
@@ -271,7 +376,7 @@ namespace iTunesLib
 		}
 	}
 
-	internal class OperationStatus : IITOperationStatus
+	internal class OperationStatus : IITConvertOperationStatus
 	{
 		private IITTrackCollection tracks;
 
@@ -282,6 +387,8 @@ namespace iTunesLib
 
 		public bool InProgress { get { return false; } }
 		public IITTrackCollection Tracks { get { return tracks; } }
+		public int progressValue { get { return 1; } }
+		public int maxProgressValue { get { return 1; } }
 	}
 
 	#endregion

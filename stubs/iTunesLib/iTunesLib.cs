@@ -15,6 +15,7 @@ namespace iTunesLib
 	/// </summary>
 	public enum ITPlaylistSearchField
 	{
+		ITPlaylistSearchFieldVisible = 1,
 		ITPlaylistSearchFieldSongNames = 5
 	}
 
@@ -42,6 +43,42 @@ namespace iTunesLib
 		/// Creates an empty user playlist.
 		/// </summary>
 		IITPlaylist CreatePlaylist(string PlaylistName);
+
+		/// <summary>
+		/// The encoder that imports and conversions use.
+		/// </summary>
+		IITEncoder CurrentEncoder { get; set; }
+
+		/// <summary>
+		/// The encoders to choose from.
+		/// </summary>
+		IITEncoderCollection Encoders { get; }
+
+		/// <summary>
+		/// Converts the file with the current encoder into a new library track.
+		/// </summary>
+		IITConvertOperationStatus ConvertFile2(string FilePath);
+
+		/// <summary>
+		/// Stops playback.
+		/// </summary>
+		void Stop();
+	}
+
+	/// <summary>
+	/// An encoder; Format is e.g. "AAC" or "MP3".
+	/// </summary>
+	public interface IITEncoder
+	{
+		string Name { get; }
+		string Format { get; }
+	}
+
+	/// <summary>
+	/// The encoders of the application.
+	/// </summary>
+	public interface IITEncoderCollection : IEnumerable
+	{
 	}
 
 	/// <summary>
@@ -90,6 +127,11 @@ namespace iTunesLib
 		/// Adds the file to the library (once) and to this playlist.
 		/// </summary>
 		IITOperationStatus AddFile(string FilePath);
+
+		/// <summary>
+		/// The playlist's tracks, in playlist order.
+		/// </summary>
+		IITTrackCollection Tracks { get; }
 	}
 
 	/// <summary>
@@ -97,6 +139,12 @@ namespace iTunesLib
 	/// </summary>
 	public interface IITTrackCollection : IEnumerable
 	{
+		int Count { get; }
+
+		/// <summary>
+		/// The track at Index, counted from 1.
+		/// </summary>
+		IITTrack this[int Index] { get; }
 	}
 
 	/// <summary>
@@ -107,12 +155,29 @@ namespace iTunesLib
 		string Name { get; }
 		string Album { get; }
 		string Artist { get; }
+		string Genre { get; }
 
 		/// <summary>
 		/// 0 to 100; 20 a star.
 		/// </summary>
 		int Rating { get; set; }
 		int PlayedCount { get; set; }
+
+		/// <summary>
+		/// Removes the track from the library and from every playlist.
+		/// </summary>
+		void Delete();
+	}
+
+	/// <summary>
+	/// A track that is a file.
+	/// </summary>
+	public interface IITFileOrCDTrack : IITTrack
+	{
+		/// <summary>
+		/// The full path of the track's file.
+		/// </summary>
+		string Location { get; }
 	}
 
 	/// <summary>
@@ -122,6 +187,15 @@ namespace iTunesLib
 	{
 		bool InProgress { get; }
 		IITTrackCollection Tracks { get; }
+	}
+
+	/// <summary>
+	/// The state of a conversion: progressValue of maxProgressValue done.
+	/// </summary>
+	public interface IITConvertOperationStatus : IITOperationStatus
+	{
+		int progressValue { get; }
+		int maxProgressValue { get; }
 	}
 
 	#endregion
