@@ -287,6 +287,33 @@ namespace Galsato.Mark.Ellatec.Tests
 		}
 
 		[Fact]
+		public void BookmarkableEpisodesAreConvertedAndClearedWithTheirDownloads()
+		{
+			new SettingsDB().Set("Podcast", "MakeBookmarkable", "True");
+			WriteFeeds(new object[] { "Alpha Tech Talk", AlphaUrl, true, DateTime.MinValue });
+			using(MainForm form = TestHost.OpenMainForm(root))
+			{
+				Control podcast = TestHost.GetPlugin(form, "Podcast");
+				TestHost.Find<Button>(podcast, "btnSync").PerformClick();
+				Assert.Empty(unexpected);
+				IITTrackCollection tracks = Playlist().Tracks;
+				Assert.Equal(2, tracks.Count);
+				string[] files = new string[] { ((IITFileOrCDTrack)tracks[1]).Location, ((IITFileOrCDTrack)tracks[2]).Location };
+				Assert.EndsWith("ep2.m4b", files[0]);
+				Assert.True(File.Exists(files[1]));
+				// Only the bookmarkable tracks stay in the library, and the encoder is as it was.
+				Assert.Equal(2, new iTunesAppClass().LibraryPlaylist.Search("Episode", ITPlaylistSearchField.ITPlaylistSearchFieldVisible).Count);
+				Assert.Equal("MP3", new iTunesAppClass().CurrentEncoder.Format);
+
+				OnMessageBox("Yes");
+				TestHost.Find<Button>(podcast, "btnCleariPod").PerformClick();
+				Assert.Empty(unexpected);
+				Assert.False(File.Exists(files[0]) || File.Exists(files[1]));
+				Assert.Empty(Directory.GetFiles(downloads));
+			}
+		}
+
+		[Fact]
 		public void WithoutiTunesEpisodesAreDownloadedOnceAndNothingElse()
 		{
 			new SettingsDB().Set("Podcast", "UseiTunes", "False");
