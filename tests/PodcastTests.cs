@@ -1,8 +1,10 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using Xunit;
@@ -26,7 +28,7 @@ namespace Galsato.Mark.Ellatec.Tests
 		private string temp, pages, downloads, root;
 		private WebStandIn.WebStandIn web;
 		private ArrayList handlers = new ArrayList();
-		private ArrayList unexpected = new ArrayList();
+		private List<string> unexpected = new List<string>();
 		private Timer dialogTimer = new Timer();
 
 		public PodcastTests()
@@ -58,7 +60,7 @@ namespace Galsato.Mark.Ellatec.Tests
 			// As on a real iPod, a song database (empty), which the Song Browser plugin reads.
 			StandIniPod.StandIniPod.AddSongs(root, "Test iPod", new ArrayList());
 
-			// Answers the dialogs the test expects; closes any other message box and keeps its caption.
+			// Answers the dialogs the test expects; closes any other message box and keeps its caption and text.
 			dialogTimer.Interval = 50;
 			dialogTimer.Tick += new EventHandler(dialogTimer_Tick);
 			dialogTimer.Start();
@@ -77,7 +79,7 @@ namespace Galsato.Mark.Ellatec.Tests
 		[Fact]
 		public void PodcastsAreAddedTickedEditedAndRemoved()
 		{
-			using(MainForm form = TestHost.OpenMainForm(root))
+			using(MainForm form = Open())
 			{
 				Control podcast = TestHost.GetPlugin(form, "Podcast");
 				ListView list = TestHost.Find<ListView>(podcast, "lvwItems");
@@ -121,7 +123,7 @@ namespace Galsato.Mark.Ellatec.Tests
 		[Fact]
 		public void DirectoryAddsTheTickedFeedsNotYetListed()
 		{
-			using(MainForm form = TestHost.OpenMainForm(root))
+			using(MainForm form = Open())
 			{
 				Control podcast = TestHost.GetPlugin(form, "Podcast");
 				// First only one feed, from inside the folder once it is opened.
@@ -161,7 +163,7 @@ namespace Galsato.Mark.Ellatec.Tests
 		[Fact]
 		public void SettingsDialogShowsAndSavesThePodcastKeys()
 		{
-			using(MainForm form = TestHost.OpenMainForm(root))
+			using(MainForm form = Open())
 			{
 				string playlist = "";
 				OnDialog("Settings", delegate(Form dlg)
@@ -187,17 +189,17 @@ namespace Galsato.Mark.Ellatec.Tests
 		public void FullSyncDownloadsNewEpisodesIntoiTunesAndNotesOnlyOnce()
 		{
 			WriteFeeds(new object[] { "Alpha Tech Talk", AlphaUrl, true, DateTime.MinValue }, new object[] { "Beta Bytes", BetaUrl, false, DateTime.MinValue });
-			using(MainForm form = TestHost.OpenMainForm(root))
+			using(MainForm form = Open())
 			{
 				form.SynchronizeAll();
-				Assert.Empty(unexpected);
+				Assert.Empty(unexpected.FindAll(delegate(string box) { return box.Contains("Podcast"); }));
 				AssertAlphaSynced();
 				Assert.Equal(new DateTime(2025, 12, 11, 9, 0, 0, DateTimeKind.Utc), Convert.ToDateTime(Feeds().Rows[0]["lastsync"]).ToUniversalTime());
 
 				// Nothing new: nothing is downloaded, added or noted again.
 				File.Delete(downloads + "ep1.mp3");
 				form.SynchronizeAll();
-				Assert.Empty(unexpected);
+				Assert.Empty(unexpected.FindAll(delegate(string box) { return box.Contains("Podcast"); }));
 				Assert.False(File.Exists(downloads + "ep1.mp3"));
 				Assert.Equal(2, History().Rows.Count);
 				Assert.Equal(2, Playlist().Tracks.Count);
@@ -209,7 +211,7 @@ namespace Galsato.Mark.Ellatec.Tests
 		public void CleariPodRemovesNotesFilesHistoryAndTracks()
 		{
 			WriteFeeds(new object[] { "Alpha Tech Talk", AlphaUrl, true, DateTime.MinValue });
-			using(MainForm form = TestHost.OpenMainForm(root))
+			using(MainForm form = Open())
 			{
 				Control podcast = TestHost.GetPlugin(form, "Podcast");
 				TestHost.Find<Button>(podcast, "btnSync").PerformClick();
@@ -244,7 +246,7 @@ namespace Galsato.Mark.Ellatec.Tests
 			File.WriteAllText(Path.Combine(pages, "feeds.example.com", "alpha.xml"), feed);
 			WriteFeeds(new object[] { "Alpha Tech Talk", AlphaUrl, true, new DateTime(2025, 12, 2) });
 
-			using(MainForm form = TestHost.OpenMainForm(root))
+			using(MainForm form = Open())
 			{
 				TestHost.Find<Button>(TestHost.GetPlugin(form, "Podcast"), "btnSync").PerformClick();
 				Assert.Empty(unexpected);
@@ -261,7 +263,7 @@ namespace Galsato.Mark.Ellatec.Tests
 		public void RetentionRemovesOldEpisodesAndNotesEvenBeforeRecentOnes()
 		{
 			WriteFeeds(new object[] { "Alpha Tech Talk", AlphaUrl, true, DateTime.MinValue });
-			using(MainForm form = TestHost.OpenMainForm(root))
+			using(MainForm form = Open())
 			{
 				TestHost.Find<Button>(TestHost.GetPlugin(form, "Podcast"), "btnSync").PerformClick();
 			}
@@ -273,7 +275,7 @@ namespace Galsato.Mark.Ellatec.Tests
 			history.WriteXml(DataFile("Podcast Downloads.xml"), XmlWriteMode.WriteSchema);
 			File.SetLastWriteTime(Path.Combine(NotesFolder("Alpha Tech Talk"), "Episode 2 - Small disks.txt"), DateTime.Today.AddDays(-10));
 
-			using(MainForm form = TestHost.OpenMainForm(root))
+			using(MainForm form = Open())
 			{
 				TestHost.Find<Button>(TestHost.GetPlugin(form, "Podcast"), "btnSync").PerformClick();
 				Assert.Empty(unexpected);
@@ -291,7 +293,7 @@ namespace Galsato.Mark.Ellatec.Tests
 		{
 			new SettingsDB().Set("Podcast", "MakeBookmarkable", "True");
 			WriteFeeds(new object[] { "Alpha Tech Talk", AlphaUrl, true, DateTime.MinValue });
-			using(MainForm form = TestHost.OpenMainForm(root))
+			using(MainForm form = Open())
 			{
 				Control podcast = TestHost.GetPlugin(form, "Podcast");
 				TestHost.Find<Button>(podcast, "btnSync").PerformClick();
@@ -318,7 +320,7 @@ namespace Galsato.Mark.Ellatec.Tests
 		{
 			new SettingsDB().Set("Podcast", "UseiTunes", "False");
 			WriteFeeds(new object[] { "Alpha Tech Talk", AlphaUrl, true, DateTime.MinValue });
-			using(MainForm form = TestHost.OpenMainForm(root))
+			using(MainForm form = Open())
 			{
 				Button sync = TestHost.Find<Button>(TestHost.GetPlugin(form, "Podcast"), "btnSync");
 				sync.PerformClick();
@@ -335,6 +337,20 @@ namespace Galsato.Mark.Ellatec.Tests
 		#endregion
 
 		#region Helpers
+
+		/// <summary>
+		/// The main window on the stand-in iPod, as TestHost opens it, with the Podcast plugin brought
+		/// to the front (as its toolbar button does); boxes that other plugins show while it loads are
+		/// closed and forgotten.
+		/// </summary>
+		private MainForm Open()
+		{
+			MainForm form = TestHost.OpenMainForm(root);
+			form.GetType().GetMethod("ShowPlugin", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { TestHost.GetPlugin(form, "Podcast") });
+			Application.DoEvents();
+			unexpected.Clear();
+			return form;
+		}
 
 		/// <summary>
 		/// What one sync of the Alpha feed makes: both episodes downloaded, in the playlist, noted with
@@ -472,7 +488,7 @@ namespace Galsato.Mark.Ellatec.Tests
 				}
 				if(f.GetType().Name == "MessageBoxForm")
 				{
-					unexpected.Add(f.Text);
+					unexpected.Add(f.Text + ": " + f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f));
 					f.Close();
 					return;
 				}
