@@ -70,6 +70,9 @@ namespace Galsato.Mark.Ellatec.Tests
 		{
 			dialogTimer.Dispose();
 			web.Stop();
+			// Leaves no podcasts behind for the full syncs of other tests.
+			File.Delete(DataFile("Podcast.xml"));
+			File.Delete(DataFile("Podcast Downloads.xml"));
 			Environment.SetEnvironmentVariable("ITUNES_LIBRARY", null);
 			Directory.Delete(temp, true);
 		}
