@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
@@ -96,6 +97,69 @@ namespace Galsato.Mark.Ellatec.Tests
 				Preferences again = new Preferences();
 				Assert.True(TestHost.Find<CheckBox>(again, "chkSync" + day).Checked);
 				again.Dispose();
+			}
+		}
+
+		[Fact]
+		public void ClosingTheMainWindowShowsNoBoxWhenOutlookTasksWasNeverShown()
+		{
+			List<string> boxes = new List<string>();
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+			timer.Interval = 100;
+			timer.Tick += delegate
+			{
+				foreach(Form f in Application.OpenForms)
+				{
+					if(f.GetType().Name != "MessageBoxForm") continue;
+					boxes.Add(f.Text);
+					f.Close();
+					return;
+				}
+			};
+			MainForm form = TestHost.OpenMainForm(TestHost.NewiPod());
+			timer.Start();
+			form.Close();
+			timer.Dispose();
+			Assert.Empty(boxes);
+			Assert.True(form.IsDisposed);
+		}
+
+		[Fact]
+		public void ADownloadAfterTheProxyIsSwitchedOffNoLongerGoesThroughIt()
+		{
+			const string Url = "http://www.example.invalid/page.html";
+			string pages = Path.Combine(Path.GetTempPath(), "pages-" + Guid.NewGuid().ToString("N"));
+			string file = WebStandIn.WebStandIn.PageFile(pages, Url);
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
+			File.WriteAllText(file, "from the web stand-in");
+			WebStandIn.WebStandIn web = new WebStandIn.WebStandIn(pages, 0);
+			web.Start();
+			try
+			{
+				SetProxy(true, web.Port);
+				Assert.Equal("from the web stand-in", new InternetLibrary().WebDownloadToString(Url));
+				SetProxy(false, web.Port);
+				Assert.NotEqual("from the web stand-in", new InternetLibrary().WebDownloadToString(Url));
+			}
+			finally
+			{
+				web.Stop();
+				Directory.Delete(pages, true);
+			}
+		}
+
+		/// <summary>
+		/// Ticks or unticks "Use a proxy server" in Tools > Proxy, on 127.0.0.1 at the port, and presses OK.
+		/// </summary>
+		private static void SetProxy(bool Used, int Port)
+		{
+			using(ProxySettings proxy = new ProxySettings())
+			{
+				proxy.Show();
+				TestHost.Find<CheckBox>(proxy, "chkProxyUsed").Checked = Used;
+				TestHost.Find<TextBox>(proxy, "txtAddress").Text = "127.0.0.1";
+				TestHost.Find<TextBox>(proxy, "txtPort").Text = Port.ToString();
+				TestHost.Find<Button>(proxy, "btnOK").PerformClick();
 			}
 		}
 

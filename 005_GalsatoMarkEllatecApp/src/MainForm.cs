@@ -410,7 +410,7 @@ namespace Galsato.Mark.Ellatec.App
 		/// <summary>
 		/// Finds the iPod: the drive saved in the iPodDrive setting when it holds iPod_Control, else
 		/// the first logical drive that does. On a change the plugins are told; with SyncOnDock on, an
-		/// arriving iPod is synchronized.
+		/// iPod that arrives while the program runs is synchronized.
 		/// </summary>
 		internal void FindiPod()
 		{
@@ -432,7 +432,8 @@ namespace Galsato.Mark.Ellatec.App
 			if(drive != ejectediPodDrive) ejectediPodDrive = "";
 			if(drive == iPodDrive || (drive != "" && drive == ejectediPodDrive)) return;
 
-			bool arrived = (iPodDrive == "");
+			// An iPod already there at start-up, before the timer runs, has not arrived.
+			bool arrived = (iPodDrive == "") && tmrCheck.Enabled;
 			iPodDrive = drive;
 			AppMain.iPodDriveLetter = drive;
 			AppMain.iPodMounted = AppMain.iPodConnected = (drive != "");
@@ -588,23 +589,34 @@ namespace Galsato.Mark.Ellatec.App
 
 		private void mnuPlugins_Click(object sender, System.EventArgs e)
 		{
-			PluginSettings pluginSettings = new PluginSettings();
-			if(pluginSettings.ShowDialog(this) == DialogResult.OK) ReloadPlugins();
+			using(PluginSettings pluginSettings = new PluginSettings())
+			{
+				if(pluginSettings.ShowDialog(this) == DialogResult.OK) ReloadPlugins();
+			}
 		}
 
 		private void mnuPreferences_Click(object sender, System.EventArgs e)
 		{
-			new Preferences().ShowDialog(this);
+			using(Preferences preferences = new Preferences())
+			{
+				preferences.ShowDialog(this);
+			}
 		}
 
 		private void mnuProxy_Click(object sender, System.EventArgs e)
 		{
-			new ProxySettings().ShowDialog(this);
+			using(ProxySettings proxySettings = new ProxySettings())
+			{
+				proxySettings.ShowDialog(this);
+			}
 		}
 
 		private void mnuRegistration_Click(object sender, System.EventArgs e)
 		{
-			new Registration().ShowDialog(this);
+			using(Registration registration = new Registration())
+			{
+				registration.ShowDialog(this);
+			}
 		}
 
 		#endregion "commands"

@@ -139,6 +139,9 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 					MessageBox.Show(e.Message,"Proxy Error",MessageBoxButtons.OK,MessageBoxIcon.Information);
 				}
 			}
+			else
+				// proxy turned off: back to the system's proxy, which downloads use without a setting
+				System.Net.GlobalProxySelection.Select=WebRequest.GetSystemWebProxy();
 		}
 
         /// <summary>

@@ -124,6 +124,8 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 
 		private void Save()
 		{
+			// No folder list was read yet (the control was never shown), so there is nothing to save.
+			if(checkedFolderDataSet == null) return;
 			try
 			{
 				// The schema is written so the column types come back on ReadXml.
