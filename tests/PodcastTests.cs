@@ -263,6 +263,30 @@ namespace Galsato.Mark.Ellatec.Tests
 		}
 
 		[Fact]
+		public void AnEpisodeOfEarlierTodayIsDownloadedOnceOverTwoSyncsAndCleared()
+		{
+			// Episode 2 (and so the feed) published a minute ago: earlier today, unless the test starts just after midnight.
+			string feed = Path.Combine(pages, "feeds.example.com", "alpha.xml");
+			File.WriteAllText(feed, File.ReadAllText(feed).Replace("Thu, 11 Dec 2025 09:00:00 GMT", DateTime.UtcNow.AddMinutes(-1).ToString("r")));
+			WriteFeeds(new object[] { "Alpha Tech Talk", AlphaUrl, true, DateTime.MinValue });
+			using(MainForm form = Open())
+			{
+				Control podcast = TestHost.GetPlugin(form, "Podcast");
+				TestHost.Find<Button>(podcast, "btnSync").PerformClick();
+				TestHost.Find<Button>(podcast, "btnSync").PerformClick();
+				Assert.Empty(unexpected);
+				Assert.Equal(2, History().Rows.Count);
+				Assert.Equal(2, Playlist().Tracks.Count);
+				Assert.Equal(2, Directory.GetFiles(NotesFolder("Alpha Tech Talk")).Length);
+
+				OnMessageBox("Yes");
+				TestHost.Find<Button>(podcast, "btnCleariPod").PerformClick();
+				Assert.Empty(unexpected);
+				Assert.Equal(0, Playlist().Tracks.Count);
+			}
+		}
+
+		[Fact]
 		public void RetentionRemovesOldEpisodesAndNotesEvenBeforeRecentOnes()
 		{
 			WriteFeeds(new object[] { "Alpha Tech Talk", AlphaUrl, true, DateTime.MinValue });

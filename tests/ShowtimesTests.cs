@@ -384,6 +384,22 @@ namespace Galsato.Mark.Ellatec.Tests
 		}
 
 		[Fact]
+		public void Yahoo_AddTheaters_TheaterWithoutBreakAfterItsLinkHasNoLocation()
+		{
+			GenericPlugin plugin = Open("ShowtimesYahoo");
+			Serve("http://movies.yahoo.com/showtimes/theaters?z=10012", "yahoo-theaters-nobreak.html");
+
+			AddTheaters(plugin, "txtZipCode", "10012", "txtDescription", "New York");
+
+			DataSet ds = new DataSet();
+			ds.ReadXml(Path.Combine(Application.UserAppDataPath, "Showtimes Yahoo.xml"));
+			DataTable dt = ds.Tables[0];
+			Assert.Equal(2, dt.Rows.Count);
+			Assert.Equal(new object[] {1, true, "7001", "Angelika Film Center", "", "10012", "New York"}, dt.Rows[0].ItemArray);
+			Assert.Equal(new object[] {2, true, "7002", "Film Forum", "209 W Houston St", "10012", "New York"}, dt.Rows[1].ItemArray);
+		}
+
+		[Fact]
 		public void Yahoo_Sync_WritesEachDaysNotesByTheaterAndByMovie()
 		{
 			GenericPlugin plugin = Open("ShowtimesYahoo");

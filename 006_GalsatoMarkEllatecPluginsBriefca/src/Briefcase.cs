@@ -495,7 +495,7 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 
 			try
 			{
-				ProgressStart("Synchronizing...", "Briefcase items...", 0, i, 0, true);
+				ProgressStart("Synchronizing...", "Briefcase items...", 0, ic, 0, true);
 				foreach (DataRow dr in ds.Tables[0].Rows)
 					if (GetProgressCancelled() == false && Convert.ToBoolean(dr["sync"]))
 				{

@@ -171,11 +171,18 @@ namespace Galsato.Mark.Ellatec.Plugins.ShowtimesYahooPlugin
 				li = strHTML.IndexOf("</", iFind);
 				string strName = strHTML.Substring(iFind, li - iFind).Trim();
 
-				iFind = strHTML.IndexOf("<br>", li) + 4;
-				li = strHTML.IndexOf("<", iFind);
-				dtTheaters.Rows.Add(new object[] {strCode, strName, strHTML.Substring(iFind, li - iFind).Trim()});
+				// The location follows a <br> after the link; a theater with none before the next one has no location.
+				int iNext = strHTML.IndexOf("theater?id=", li);
+				int iBreak = strHTML.IndexOf("<br>", li);
+				string strLocation = "";
+				if(iBreak > -1 && (iNext == -1 || iBreak < iNext))
+				{
+					iFind = iBreak + 4;
+					strLocation = strHTML.Substring(iFind, strHTML.IndexOf("<", iFind) - iFind).Trim();
+				}
+				dtTheaters.Rows.Add(new object[] {strCode, strName, strLocation});
 
-				iFind = strHTML.IndexOf("theater?id=", li);
+				iFind = iNext;
 			}
 		}
 
