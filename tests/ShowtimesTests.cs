@@ -368,35 +368,24 @@ namespace Galsato.Mark.Ellatec.Tests
 		}
 
 		[Fact]
-		public void Yahoo_AddTheaters_SavesTheTheatersNearTheZipCode()
+		public void Yahoo_AddTheaters_SavesTheTheatersNearTheZipCode_OneWithoutBreakHasNoLocation()
 		{
 			GenericPlugin plugin = Open("ShowtimesYahoo");
 			Serve("http://movies.yahoo.com/showtimes/theaters?z=94612", "yahoo-theaters.html");
-
-			AddTheaters(plugin, "txtZipCode", "94612", "txtDescription", "Oakland");
-
-			DataSet ds = new DataSet();
-			ds.ReadXml(Path.Combine(Application.UserAppDataPath, "Showtimes Yahoo.xml"));
-			DataTable dt = ds.Tables[0];
-			Assert.Equal(2, dt.Rows.Count);
-			Assert.Equal(new object[] {1, true, "4519", "Grand Lake Theatre", "3200 Grand Ave, Oakland, CA", "94612", "Oakland"}, dt.Rows[0].ItemArray);
-			Assert.Equal(new object[] {2, true, "4520", "Parkway Speakeasy Theater", "1834 Park Blvd, Oakland, CA", "94612", "Oakland"}, dt.Rows[1].ItemArray);
-		}
-
-		[Fact]
-		public void Yahoo_AddTheaters_TheaterWithoutBreakAfterItsLinkHasNoLocation()
-		{
-			GenericPlugin plugin = Open("ShowtimesYahoo");
 			Serve("http://movies.yahoo.com/showtimes/theaters?z=10012", "yahoo-theaters-nobreak.html");
 
+			AddTheaters(plugin, "txtZipCode", "94612", "txtDescription", "Oakland");
+			// a page whose first theater has no <br> after its link
 			AddTheaters(plugin, "txtZipCode", "10012", "txtDescription", "New York");
 
 			DataSet ds = new DataSet();
 			ds.ReadXml(Path.Combine(Application.UserAppDataPath, "Showtimes Yahoo.xml"));
 			DataTable dt = ds.Tables[0];
-			Assert.Equal(2, dt.Rows.Count);
-			Assert.Equal(new object[] {1, true, "7001", "Angelika Film Center", "", "10012", "New York"}, dt.Rows[0].ItemArray);
-			Assert.Equal(new object[] {2, true, "7002", "Film Forum", "209 W Houston St", "10012", "New York"}, dt.Rows[1].ItemArray);
+			Assert.Equal(4, dt.Rows.Count);
+			Assert.Equal(new object[] {1, true, "4519", "Grand Lake Theatre", "3200 Grand Ave, Oakland, CA", "94612", "Oakland"}, dt.Rows[0].ItemArray);
+			Assert.Equal(new object[] {2, true, "4520", "Parkway Speakeasy Theater", "1834 Park Blvd, Oakland, CA", "94612", "Oakland"}, dt.Rows[1].ItemArray);
+			Assert.Equal(new object[] {3, true, "7001", "Angelika Film Center", "", "10012", "New York"}, dt.Rows[2].ItemArray);
+			Assert.Equal(new object[] {4, true, "7002", "Film Forum", "209 W Houston St", "10012", "New York"}, dt.Rows[3].ItemArray);
 		}
 
 		[Fact]
