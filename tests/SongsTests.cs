@@ -195,6 +195,27 @@ namespace Galsato.Mark.Ellatec.Tests
 		}
 
 		[Fact]
+		public void SongBrowserOpensWithTheSavedM4POnlyChoiceBeforeAnyiPodIsFound()
+		{
+			new SettingsDB().Set("Song Browser", "TransferM4POnly", "True");
+			try
+			{
+				using(MainForm form = TestHost.OpenMainForm(Path.Combine(Path.GetTempPath(), "no-ipod-" + Guid.NewGuid().ToString("N"))))
+				{
+					Control sb = TestHost.GetPlugin(form, "SongBrowser");
+					sb.Visible = true;
+					Application.DoEvents();
+					Assert.True(TestHost.Find<CheckBox>(sb, "chkM4P").Checked);
+					Assert.Equal(2, ((ContextMenu)sb.GetType().GetField("ctxActions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sb)).MenuItems.Count);
+				}
+			}
+			finally
+			{
+				new SettingsDB().Set("Song Browser", "TransferM4POnly", "False");
+			}
+		}
+
+		[Fact]
 		public void ActionsMenuHoldsTheSongPluginsOfThePluginTableAndNotTheToolbar()
 		{
 			Control sb;
@@ -428,6 +449,29 @@ namespace Galsato.Mark.Ellatec.Tests
 				foreach(DataRowView drv in Songs(sb)) if((bool)drv["selected"]) ticked++;
 				Assert.Equal(1, ticked);
 			}
+		}
+
+		[Fact]
+		public void ListingRepeatsTheAlbumUnderEachArtistThatHasIt()
+		{
+			DataTable songs = new DataTable("song");
+			foreach(string c in new string[] { "title", "album", "artist", "genre" }) songs.Columns.Add(c, typeof(string));
+			foreach(string c in new string[] { "track", "year", "bitrate", "size", "rating", "playcount" }) songs.Columns.Add(c, typeof(int));
+			songs.Rows.Add(new object[] { "Sunny Days", "Greatest Hits", "Artist A", "Pop", 1, 2001, 128, 30000, 60, 3 });
+			songs.Rows.Add(new object[] { "Rainy Nights", "Greatest Hits", "Artist B", "Pop", 1, 2002, 128, 31000, 40, 2 });
+			string folder = NewFolder("albums");
+			foreach(string format in new string[] { "radFormatText", "radFormatHTMLStatic" })
+			{
+				ExportListingSBPlugin.ExportListing listing = new ExportListingSBPlugin.ExportListing();
+				listing.SongTable = songs;
+				CheckedListBox items = TestHost.Find<CheckedListBox>(listing, "clbElements");
+				for(int i = 0; i < items.Items.Count; i++) items.SetItemChecked(i, Array.IndexOf(new string[] { "Artist", "Album", "Title" }, items.Items[i]) > -1);
+				TestHost.Find<RadioButton>(listing, format).Checked = true;
+				TestHost.Find<TextBox>(listing, "txtDestination").Text = Path.Combine(folder, format);
+				Assert.Equal(new object[] { "Completed" }, RunModal(delegate { listing.GetType().GetMethod("btnOK_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(listing, new object[] { null, EventArgs.Empty }); }, DialogResult.OK).ToArray());
+			}
+			Assert.Equal(2, Array.FindAll(File.ReadAllLines(Path.Combine(folder, "radFormatText")), delegate(string line) { return line == "Greatest Hits"; }).Length);
+			Assert.Equal(3, File.ReadAllText(Path.Combine(folder, "radFormatHTMLStatic")).Split(new string[] { "<td class=album colspan=8>Greatest Hits</td>" }, StringSplitOptions.None).Length);
 		}
 
 		[Fact]

@@ -764,10 +764,12 @@ namespace ExportListingSBPlugin
 					// With Album also included, the artist line repeats whenever the album
 					// changes, and the album line repeats whenever the artist changes. Every album
 					// heading therefore sits directly under its artist. For example, artist X with
-					// albums A and B gives X, A, X, B.
+					// albums A and B gives X, A, X, B. A new artist line clears the remembered
+					// album, so the album line follows it even when the name repeats.
 					if (this.includeArtist == true && (artist != tempArtist || (this.includeAlbum == true && album != tempAlbum)))
 					{
 						tempArtist = artist;
+						tempAlbum = null;
 						sw.WriteLine("    <tr>");
 						sw.WriteLine("        <td class=artist colspan=8>" + FormatForHTML(artist) + "</td>");
 						sw.WriteLine("    </tr>");
@@ -1224,9 +1226,11 @@ namespace ExportListingSBPlugin
 						this.sw.WriteLine("Genre: " + genre);
 						this.sw.WriteLine(new String('*', 7 + genre.Length));
 					}
+					// A new artist line clears the remembered album, so the album line follows it.
 					if (this.includeArtist == true && (artist != tempArtist || (this.includeAlbum == true && album != tempAlbum)))
 					{
 						tempArtist = artist;
+						tempAlbum = null;
 						this.sw.WriteLine();
 						this.sw.WriteLine(artist);
 					}

@@ -77,8 +77,9 @@ namespace Galsato.Mark.Ellatec.Plugins.SongBrowserPlugin
 							}
 							this.CurrentCell = new DataGridCell(h.Row,0);
 							// Shift extends from the row of the last plain or Ctrl click; the
-							// anchor is not moved, so repeated Shift clicks share it.
-							if(this.allowMultiSelect && Control.ModifierKeys==Keys.Shift)
+							// anchor is not moved, so repeated Shift clicks share it. With no
+							// anchor yet, a Shift click selects its row as a plain click does.
+							if(this.allowMultiSelect && Control.ModifierKeys==Keys.Shift && this.oldSelectedRow > -1)
 								if(h.Row > this.oldSelectedRow)
 									for(int i=this.oldSelectedRow;i<=h.Row;i++)
 										this.Select(i);

@@ -530,8 +530,12 @@ namespace Galsato.Mark.Ellatec.Plugins.SongBrowserPlugin
 		{
 			Cursor.Current = Cursors.WaitCursor;
 			m4pOnly = chkM4P.Checked;
-			FillPlaylistSongData();
-			FillGenreList();
+			// Before the songs are read there is nothing to refill; GetiPodSongs applies m4pOnly.
+			if (fullSongTable != null)
+			{
+				FillPlaylistSongData();
+				FillGenreList();
+			}
 			Cursor.Current = Cursors.Default;
 		}
 
@@ -581,8 +585,8 @@ namespace Galsato.Mark.Ellatec.Plugins.SongBrowserPlugin
 		{
 			// Process the plugins data table
 			SettingsDB db = new SettingsDB();
-			// Reading this setting sets the check box and fires chkM4P_CheckedChanged. At this
-			// point the song tables may not be loaded yet.
+			// Reading this setting sets the check box and fires chkM4P_CheckedChanged, which
+			// refills the lists only once the song tables are loaded.
 			chkM4P.Checked = bool.Parse(db.Get("Song Browser", "TransferM4POnly", "false"));
 
 			GetiPodSongs();

@@ -1005,6 +1005,7 @@ namespace Galsato.Mark.Ellatec.Plugins.ExportMusicSBPlugin
 			// file names.
 			frmAdvanced.SongTableSampleRow = base.SongTable.NewRow ();
 			frmAdvanced.ShowDialog ();
+			frmAdvanced.Dispose ();
 		}
 	}
 }
