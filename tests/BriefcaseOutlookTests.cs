@@ -300,6 +300,32 @@ namespace Galsato.Mark.Ellatec.Tests
 		}
 
 		[Fact]
+		public void AnUntickedSubfolderStaysUntickedWhenItsTreeIsOpenedAgain()
+		{
+			Reset();
+			WriteStore("<task subject=\"Call Bob\" /><folder name=\"Work\" type=\"olTaskItem\"><task subject=\"Plan\" /></folder>");
+			string root = TestHost.NewiPod();
+			GenericPlugin tasks;
+			using(MainForm form = OpenWithTaskFolder(root, out tasks))
+			{
+				TreeNode store = TestHost.Find<TreeView>(tasks, "trvFolders").Nodes[0];
+				// Ticking Tasks ticked Work below it; Work is unticked on its own.
+				Assert.True(store.Nodes[0].Nodes[0].Checked);
+				store.Nodes[0].Nodes[0].Checked = false;
+
+				store.Collapse();
+				store.Expand();
+				store.Nodes[0].Expand();
+				Assert.True(store.Nodes[0].Checked);
+				Assert.False(store.Nodes[0].Nodes[0].Checked);
+
+				Click(tasks, "btnSync");
+				Assert.Contains("SUMMARY:Call Bob", AllTasks(root));
+				Assert.DoesNotContain("Plan", AllTasks(root));
+			}
+		}
+
+		[Fact]
 		public void ToDoCarriesTheTasksFieldsAndLeavesOutMissingDates()
 		{
 			Reset();

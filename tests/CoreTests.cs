@@ -60,6 +60,8 @@ namespace Galsato.Mark.Ellatec.Tests
 				Assert.Equal(root, form.iPodDrive);
 				Assert.Equal("Test iPod", AppMain.iPodName);
 				Assert.True(AppMain.iPodMounted);
+				// SysInfo, once read, is not held open.
+				File.Open(Path.Combine(root, "iPod_Control", "Device", "SysInfo"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
 				foreach(GenericPlugin plugin in form.plugins)
 				{
 					Assert.Equal(root, plugin.iPodDrive);
@@ -182,6 +184,8 @@ namespace Galsato.Mark.Ellatec.Tests
 				Assert.Contains("BEGIN:VCARD", card);
 				Assert.Contains("FN:_Leo", card);
 				Assert.Contains("ORG:Good day", card);
+				// Its folder is listed from the product folder, where contacts always go.
+				Assert.EndsWith("Horoscopes", (string)NotesLibrary.GetFolderList(root, "", true).Rows[0]["folderpath"]);
 			}
 			finally
 			{
@@ -203,6 +207,46 @@ namespace Galsato.Mark.Ellatec.Tests
 			StringBuilder all = new StringBuilder();
 			for(int i = 1; i <= 3; i++) all.Append(File.ReadAllText(Path.Combine(pages, "Page " + i + ".txt"), Encoding.Unicode));
 			Assert.Equal(2000, all.ToString().Split('b').Length - 1);
+
+			// Saved again over the old one, it replaces it.
+			Assert.Equal(folder, NotesLibrary.TransferNoteToiPod(root, "Long", new string('c', 2000), "Test", true, "Long"));
+			Assert.Equal(new string[] { pages }, Directory.GetDirectories(Path.Combine(root, "Notes", "Test")));
+			Assert.Equal(2, Directory.GetFiles(pages).Length);
+		}
+
+		[Fact]
+		public void ALogEntryIsWrittenWhileAnEarlierEntrysBoxIsOpen()
+		{
+			string log = Path.Combine(Application.UserAppDataPath, "iPodAgent.log");
+			File.Delete(log);
+			Exception second = null;
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+			timer.Interval = 100;
+			timer.Tick += delegate
+			{
+				foreach(Form f in Application.OpenForms)
+				{
+					if(f.GetType().Name != "MessageBoxForm") continue;
+					timer.Stop();
+					try
+					{
+						LogFile.WriteLog("Second", "logged while the box is open", false, false);
+					}
+					catch(Exception ex)
+					{
+						second = ex;
+					}
+					f.Close();
+					return;
+				}
+			};
+			timer.Start();
+			LogFile.WriteLog("First", "shown in a box", true, true);
+			timer.Dispose();
+			Assert.Null(second);
+			string text = File.ReadAllText(log);
+			Assert.Contains("** ERROR ** Date/Time", text);
+			Assert.Contains("Message:   logged while the box is open", text);
 		}
 	}
 }

@@ -115,6 +115,8 @@ namespace Galsato.Mark.Ellatec.App
 					}
 				}
 			}
+			// Keeps the mutex from being collected, and so released, while the program runs.
+			GC.KeepAlive(appmutex);
 		}
 
 		/// <summary>

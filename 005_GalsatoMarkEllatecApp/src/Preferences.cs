@@ -107,9 +107,9 @@ namespace Galsato.Mark.Ellatec.App
 				if (rk != null) rk = rk.OpenSubKey(@"Profiles", false);
 				if (rk != null) 
 				{
-					// If DefaultProfile is absent, GetValue returns null and ToString throws. The
-					// catch then skips GetSubKeyNames too, so the list keeps only the empty entry.
-					strRegConfig = rk.GetValue("DefaultProfile").ToString();
+					// If DefaultProfile is absent, there is no default profile; the profiles are
+					// still listed.
+					strRegConfig = rk.GetValue("DefaultProfile", "").ToString();
 					profiles = rk.GetSubKeyNames();
 				}	
 			}

@@ -548,8 +548,8 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 						CopyDirectory(desc, path, path, includesubs, destfolder);
 				}
 				// Leftover removal is opt-in and off by default. It scans only the default
-				// Briefcase folder.
-				if (bool.Parse(Settings.Get("Briefcase", "RemoveMissingFiles", "false")))
+				// Briefcase folder, and not after a cancel, which left entries unlisted.
+				if (GetProgressCancelled() == false && bool.Parse(Settings.Get("Briefcase", "RemoveMissingFiles", "false")))
 					CleanDirectory(iPodDrive+"Briefcase");
 			}
 			catch (Exception x)

@@ -56,12 +56,15 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 				sb.Append("Module:    " + Module + "\r\n");
 				sb.Append("Message:   " + LogText + "\r\n");
 
-				if (DisplayMessageBox) if (Error) MessageBox.Show(sb.ToString(), "Error", MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1); else MessageBox.Show(sb.ToString(), "Message", MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1);
 				// A blank line separates entries; error entries get a marker in front of the date
 				// line.
 				w.WriteLine();
 				if (Error) w.Write("** ERROR ** ");
 				w.WriteLine(sb.ToString());
+				// The file is closed before the box shows, so a log call made while it is open
+				// can write too.
+				w.Close();
+				if (DisplayMessageBox) if (Error) MessageBox.Show(sb.ToString(), "Error", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1); else MessageBox.Show(sb.ToString(), "Message", MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1);
 			}
 			catch {}
 			finally

@@ -34,7 +34,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 			SettingsDB indb = new SettingsDB();
 			string NoteLocation;
 			bool IncludeAppFolder;
-			StreamWriter f;
+			StreamWriter f = null;
 			int i;
 			string SaveFileName;
 			int sPos;
@@ -150,8 +150,8 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 					{
 						// save to multiple pages
 						sPos = 0;
-						// The split path always picks a new folder name, even when
-						// OverwriteDuplicate is set.
+						// The split path picks a new folder name; with OverwriteDuplicate the
+						// note's own folder is removed first, so its name is taken again.
 						pagenum = 0;
 
 						ch = Body.ToCharArray();
@@ -165,6 +165,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 							BasePath = iPodDriveLetter + "Notes\\" + NoteDir;
 						}
 
+						if (OverwriteDuplicate && System.IO.Directory.Exists(BasePath + FilePrefix)) System.IO.Directory.Delete(BasePath + FilePrefix, true);
 						i = 0;
 						do
 						{
@@ -226,6 +227,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 				}
 				catch(Exception err)
 				{
+					if (f != null) f.Close();
 					System.Windows.Forms.MessageBox.Show(err.Message);
 				}
 				return savedfile;
@@ -245,7 +247,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 		{
 			string ContactDir;
 			string SaveFileName = "";
-			StreamWriter s;
+			StreamWriter s = null;
 			try
 			{
 				ContactDir = iPodDriveLetter + "Contacts\\" + Application.ProductName + "\\" + NoteDir;
@@ -280,6 +282,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 			catch(Exception err)
 			{
 				SaveFileName = "";
+				if (s != null) s.Close();
 				MessageBox.Show(err.Message, "Error Saving as Contact");
 			}
 			return SaveFileName;
@@ -514,7 +517,8 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 
 			if (NotesAsContacts) subpath = "Contacts\\"; else subpath = "Notes\\";
 
-			if (IncludeAppFolder)
+			// Contacts are always saved under the product folder.
+			if (IncludeAppFolder || NotesAsContacts)
 			{
 				SearchPath = iPodDriveLetter + subpath + Application.ProductName + "\\" + NoteDir;
 			}

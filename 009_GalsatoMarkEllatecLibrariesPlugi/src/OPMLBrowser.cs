@@ -275,9 +275,10 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 						// No external DTDs or entities are fetched while parsing.
 						r.XmlResolver = null;
 
-						// Each segment moves the reader to the outline whose text matches it. Skip
-						// jumps over non-matching sibling subtrees, so "News\Tech" finds Tech only
-						// inside News.
+						// Each segment moves the reader to the outline whose text matches it. A
+						// non-matching outline's subtree is passed over, leaving the reader on its
+						// end, so "News\Tech" finds Tech only inside News, and the next Read comes
+						// to the following sibling whether or not whitespace stands between them.
 						if (StartPath.Length > 0)
 						{
 							string[] paths = StartPath.Split('\\');
@@ -289,7 +290,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 									{
 										string text		 = r.GetAttribute("text");
 										if (text == s) break;
-										r.Skip();
+										r.ReadSubtree().Close();
 									}
 								}
 							}

@@ -30,6 +30,12 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 
 		private SettingsDB settingsDB = new SettingsDB();
 
+		/// <summary>
+		/// Set while a node is given its saved check state, which AfterCheck then leaves as it is:
+		/// the node is not expanded and its children keep their own saved states.
+		/// </summary>
+		private bool restoringChecks = false;
+
 		public OutlookFolderControl()
 		{
 			InitializeComponent();
@@ -231,12 +237,18 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 					node.Tag = f;
 					node.Nodes.Add("dummy node");
 					trvFolders.Nodes.Add(node);
+
+					// and then set it to its saved state
+					restoringChecks = true;
+					node.Checked = (checkedFolderDataSet.Tables[0].Select("storeid = '" + f.StoreID.Replace("'", "''") + "' AND entryid = '" + f.EntryID.Replace("'", "''") + "'").GetLength(0) > 0);
+					restoringChecks = false;
 				}
 			}
 		}
 
 		private void trvFolders_AfterCheck(object sender, System.Windows.Forms.TreeViewEventArgs e)
 		{
+			if (restoringChecks) return;
 			try
 			{
 				// force expansion state
@@ -346,7 +358,9 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 								bool checkState = (dr.GetLength(0) > 0);
 								// Setting Checked only when it differs keeps AfterCheck from
 								// firing for folders that stay unchecked.
+								restoringChecks = true;
 								if (node.Checked != checkState) node.Checked = checkState;
+								restoringChecks = false;
 							}
 						}
 					}

@@ -229,8 +229,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 						string iPodProperty; //BoardHwName, ModelNumStr, pszSerialNumber, FirewireGuid, etc..
 						string iPodValue; //value of iPodProperty assigned in SysInfo
 
-						// The reader is never closed or disposed, so the SysInfo handle stays open
-						// until finalization.
+						// The reader is closed once every line is read.
 						StreamReader myStreamReader = new StreamReader(iPodDrive + "\\iPod_Control\\Device\\SysInfo");
                 
 						//iterate thru each line of the SysInfo File
@@ -428,6 +427,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 								#endregion
 							}
 						}//while
+						myStreamReader.Close();
 					}//try
 					catch (Exception ex)
 					{
@@ -502,8 +502,9 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 						int length = new int();
 						int sysflags = new int();
 
+						// The volume is named by its root path, which ends in a backslash.
 						iPod.GetVolumeInformation(
-							iPodDriveLetter,
+							iPodDriveLetter + "\\",
 							volumelabel,
 							50,
 							out serial,

@@ -49,7 +49,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 			{
 				iPodPath = iPodDriveLetter; //set our local iPod path equal to the one passed in by the user (function parameter)
 
-				FileStream fs = new FileStream(iPodPath + "Ipod_Control\\iTunes\\iTunesDB",FileMode.Open); //open the iTunesDB file
+				FileStream fs = new FileStream(iPodPath + "Ipod_Control\\iTunes\\iTunesDB",FileMode.Open,FileAccess.Read); //open the iTunesDB file
 				long lngFileSize = fs.Length;  //used to set the number of bytes we read
 				br = new BinaryReader(fs);  //used to read the iTunesDB file
 	
@@ -179,7 +179,8 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 			catch (Exception ex)
 			{
 				// Any error leaves the tables partly filled; ds stays null only if the file could
-				// not be opened.
+				// not be opened. The file is closed either way.
+				if (br != null) br.Close();
 				MessageBox.Show(ex.Message);
 			}
 		}
@@ -505,8 +506,8 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 			int iisongID = br.ReadInt32();  //will be the same as found in the mhit section of the hex file
 			int iiunkn2 = br.ReadInt32();  //unknown
 
-			// 28 = tag plus six 4-byte fields read above.
-			junkBytes = br.ReadBytes(intlength_of_mhip_section - 28);
+			// 32 = tag plus seven 4-byte fields read above.
+			junkBytes = br.ReadBytes(intlength_of_mhip_section - 32);
 
 			playlistSongRow = ds.Tables["playlistsong"].NewRow();
 
