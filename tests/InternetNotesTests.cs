@@ -240,7 +240,7 @@ namespace Galsato.Mark.Ellatec.Tests
 
 			Click(weather, "btnSync");
 
-			Assert.Equal(new string[] { "Forecast Unavailable", "Invalid RSS Feed", "Web Download Error" }, boxes.ToArray());
+			Assert.Equal(new string[] { "Invalid RSS Feed", "Forecast Unavailable", "Web Download Error" }, boxes.ToArray());
 			Assert.Empty(Names(Notes("Weather Channel")));
 		}
 
@@ -377,9 +377,13 @@ namespace Galsato.Mark.Ellatec.Tests
 			// (time zones counted); notes older than the retention days are removed, newer kept.
 			FeedPages(DataFile("News.xml"));
 			GenericPlugin news = Load("RSSNews");
+			// A feed that cannot be read is reported, and the feeds after it still sync.
+			Click(news, "btnAdd", Fill("Description", "Gone", "URL", "http://news.example.org/gone.xml"));
 			Click(news, "btnAdd", Fill("Description", "Town", "URL", FeedUrl));
-			Tick(news, 2, "Town");
+			Tick(news, 2, "Town", "Gone");
+			boxes.Clear();
 			Answering(delegate { news.Synchronize(); });
+			Assert.Equal(new string[] { "Error" }, boxes.ToArray());
 			string folder = Path.Combine(Notes("RSS News"), "Town");
 			File.SetLastWriteTime(Path.Combine(folder, "Market day.txt"), DateTime.Now.AddDays(-6));
 			File.SetLastWriteTime(Path.Combine(folder, "Library extends hours.txt"), DateTime.Now.AddDays(-4));

@@ -130,10 +130,11 @@ namespace Galsato.Mark.Ellatec.Tests
 			{
 				Control podcast = TestHost.GetPlugin(form, "Podcast");
 				// First only one feed, from inside the folder once it is opened.
+				int waits = 0;
 				OnDialog("OPMLBrowser", delegate(Form dlg)
 				{
 					TreeView tree = TestHost.Find<TreeView>(dlg, "tvwItems");
-					if(tree.Nodes.Count == 0) return false;
+					if(tree.Nodes.Count == 0 && ++waits < 100) return false;
 					TreeNode folder = tree.Nodes[0];
 					Assert.Equal("Technology", folder.Text);
 					folder.Expand();
@@ -259,6 +260,20 @@ namespace Galsato.Mark.Ellatec.Tests
 				Assert.Equal(3, History().Rows.Count);
 				// The newest date seen, the one of the episode that is not audio included.
 				Assert.Equal(new DateTime(2025, 12, 12, 9, 0, 0, DateTimeKind.Utc), Convert.ToDateTime(Feeds().Rows[0]["lastsync"]).ToUniversalTime());
+			}
+		}
+
+		[Fact]
+		public void AFeedThatCannotBeReadIsReportedAndTheOthersStillSync()
+		{
+			WriteFeeds(new object[] { "Gone", "http://feeds.example.com/gone.xml", true, DateTime.MinValue }, new object[] { "Alpha Tech Talk", AlphaUrl, true, DateTime.MinValue });
+			using(MainForm form = Open())
+			{
+				TestHost.Find<Button>(TestHost.GetPlugin(form, "Podcast"), "btnSync").PerformClick();
+				Assert.Single(unexpected);
+				Assert.Contains("Gone:", unexpected[0]);
+				AssertAlphaSynced();
+				Assert.Equal(new DateTime(2025, 12, 11, 9, 0, 0, DateTimeKind.Utc), Convert.ToDateTime(Feeds().Rows[1]["lastsync"]).ToUniversalTime());
 			}
 		}
 

@@ -425,7 +425,9 @@ namespace Galsato.Mark.Ellatec.Plugins.ShowtimesScootPlugin
 						RefreshData();
 					}
 				}
+				frmTheaters.Dispose();
 			}
+			frmSearch.Dispose();
 		}
 
 		// Removes the selected row after confirmation

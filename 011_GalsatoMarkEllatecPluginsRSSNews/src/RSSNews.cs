@@ -435,6 +435,7 @@ namespace Galsato.Mark.Ellatec.Plugins.RSSNewsPlugin
 				Save();
 				RefreshData();
 			}
+			edit.Dispose();
 		}
 
 		private void Sync()
@@ -478,7 +479,17 @@ namespace Galsato.Mark.Ellatec.Plugins.RSSNewsPlugin
 							System.Diagnostics.Debug.WriteLine("***");
 							System.Diagnostics.Debug.WriteLine("***");
 							System.Diagnostics.Debug.WriteLine("*** URL=" + URL);
-							feed = RssFeed.Read(dr["url"].ToString());
+							// A feed that cannot be read or parsed is logged and skipped, so the
+							// other feeds and the Save below still run.
+							try
+							{
+								feed = RssFeed.Read(dr["url"].ToString());
+							}
+							catch (Exception e)
+							{
+								Libraries.PluginLibrary.LogFile.WriteLog("RSSNews.Sync", dr["description"].ToString() + ":\n" + e.Message, true, true);
+								continue;
+							}
 							LastSync = System.Convert.ToDateTime(dr["lastsync"]);
 							NewSync = LastSync;
 
@@ -676,6 +687,7 @@ namespace Galsato.Mark.Ellatec.Plugins.RSSNewsPlugin
 					Save();
 					RefreshData();
 				}
+				dlg.Dispose();
 			}
 			catch(System.Exception ex)
 			{
@@ -762,6 +774,7 @@ namespace Galsato.Mark.Ellatec.Plugins.RSSNewsPlugin
 		{
 			Settings dlg = new Settings();
 			dlg.ShowDialog();
+			dlg.Dispose();
 		}
 	}
 }

@@ -619,10 +619,10 @@ namespace Galsato.Mark.Ellatec.Plugins.WeatherChannelPlugin
 										NotesLibrary.TransferNoteToiPod(iPodDrive, dr["description"].ToString(), sb.ToString(), "Weather Channel");
 									}
 									else // Invalid Web Page
-										MessageBox.Show ("Invalid location provided", "Invalid RSS Feed", MessageBoxButtons.OK, MessageBoxIcon.Information);
+										MessageBox.Show ("Weather forecast not available for " + dr["description"].ToString(), "Forecast Unavailable", MessageBoxButtons.OK, MessageBoxIcon.Information);
 								}
 								else // Invalid Location
-									MessageBox.Show ("Weather forecast not available for " + dr["description"].ToString(), "Forecast Unavailable", MessageBoxButtons.OK, MessageBoxIcon.Information);
+									MessageBox.Show ("Invalid location provided", "Invalid RSS Feed", MessageBoxButtons.OK, MessageBoxIcon.Information);
 							}
 							else // Download Error
 								MessageBox.Show (rss.Substring(6), "Web Download Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
