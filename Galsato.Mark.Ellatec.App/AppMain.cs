@@ -132,13 +132,13 @@ namespace Galsato.Mark.Ellatec.App
                 string[] pathArray = { "1.1.1.0", "1.1.0.0", "1.0.1.0", "1.0.0.0", "0.8.1.1", "0.8.0.9", "0.8.0.8", "0.8.0.7", "0.8.0.5", "0.8.0.4", "0.8.0.3", "0.8.0.2", "0.8.0.1" };
 
 				string curVersion = Application.ProductVersion;
-				int lastIndex = newPath.IndexOf(curVersion);
+				int versionIndex = newPath.IndexOf(curVersion);
 
-				if(lastIndex > 0)
+				if(versionIndex > 0)
 				{
 					foreach(string version in pathArray)
 					{
-						string oldPath = newPath.Substring(0, lastIndex) + version;
+						string oldPath = newPath.Substring(0, versionIndex) + version;
 						if(Directory.Exists(oldPath))
 						{
 							string[] entries = Directory.GetFileSystemEntries(oldPath);
