@@ -346,7 +346,7 @@ namespace ExportListingSBPlugin
 			this.btnOK.Size = new System.Drawing.Size(80, 23);
 			this.btnOK.TabIndex = 4;
 			this.btnOK.Text = "OK";
-			this.btnOK.Click += new System.EventHandler(this.button2_Click);
+			this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
 			// 
 			// btnPreview
 			// 
@@ -491,7 +491,7 @@ namespace ExportListingSBPlugin
 			this.Close();
 		}
 
-		private void button2_Click(object sender, System.EventArgs e)
+		private void btnOK_Click(object sender, System.EventArgs e)
 		{
 			// The dialog closes only on a successful save. On failure SaveSettings has already
 			// shown the error, and the choices remain editable.
