@@ -33,8 +33,8 @@ namespace ExportListingSBPlugin
         /// There is one slot per item constant, BACKGROUND to PLAYCOUNT (0 to 12).
         /// itemFont[BACKGROUND] is never assigned and stays null.
         /// </summary>
-        private Font[] itemFont = new Font[13];
-        private Color[] itemColor = new Color[13];
+        private Font[] itemFont = new Font[ITEMCOUNT];
+        private Color[] itemColor = new Color[ITEMCOUNT];
         private const int BACKGROUND = 0;
         private const int TITLE = 1;
         private const int SUBTITLE = 2;
