@@ -112,43 +112,43 @@ namespace ExportListingSBPlugin
 			txtListTitle.Text = settingsLib.Get("Export Listing","ListingTitle","iPod Music Listing");
 
             //item 0 background
-            itemColor[0] = Color.FromArgb(
+            itemColor[BACKGROUND] = Color.FromArgb(
                 Convert.ToInt32(settingsLib.Get("Export Listing","ListingBackground",
                 Color.White.ToArgb().ToString())));
             //item 1 title
-            itemColor[1] = Color.FromArgb(
+            itemColor[TITLE] = Color.FromArgb(
                 Convert.ToInt32(settingsLib.Get("Export Listing","ListingTitleColor",
                 Color.Black.ToArgb().ToString())));
             //item 2 subtitle
-            itemColor[2] = Color.FromArgb(
+            itemColor[SUBTITLE] = Color.FromArgb(
                 Convert.ToInt32(settingsLib.Get("Export Listing","ListingSubtitleColor",
                 Color.Black.ToArgb().ToString())));
             //item 3 genre
-            itemColor[3] = Color.FromArgb(
+            itemColor[GENRE] = Color.FromArgb(
                 Convert.ToInt32(settingsLib.Get("Export Listing","ListingGenreColor",
                 Color.Navy.ToArgb().ToString())));
             //item 4 artist
-            itemColor[4] = Color.FromArgb(
+            itemColor[ARTIST] = Color.FromArgb(
                 Convert.ToInt32(settingsLib.Get("Export Listing","ListingArtistColor",
                 Color.Maroon.ToArgb().ToString())));
             //item 5 album
-            itemColor[5] = Color.FromArgb(
+            itemColor[ALBUM] = Color.FromArgb(
                 Convert.ToInt32(settingsLib.Get("Export Listing","ListingAlbumColor",
                 Color.Green.ToArgb().ToString())));
             //item 6 song
-            itemColor[6] = Color.FromArgb(
+            itemColor[SONG] = Color.FromArgb(
                 Convert.ToInt32(settingsLib.Get("Export Listing","ListingSongColor",
                 Color.Black.ToArgb().ToString())));
             //item 7 year
-            itemColor[7] = Color.FromArgb(
+            itemColor[YEAR] = Color.FromArgb(
                 Convert.ToInt32(settingsLib.Get("Export Listing","ListingYearColor",
                 Color.Maroon.ToArgb().ToString())));
             //item 8 bitrate
-            itemColor[8] = Color.FromArgb(
+            itemColor[BITRATE] = Color.FromArgb(
                 Convert.ToInt32(settingsLib.Get("Export Listing","ListingBitrateColor",
                 Color.Maroon.ToArgb().ToString())));
             //item 9 track
-            itemColor[9] = Color.FromArgb(
+            itemColor[TRACK] = Color.FromArgb(
                 Convert.ToInt32(settingsLib.Get("Export Listing","ListingTrackColor",
                 Color.Maroon.ToArgb().ToString())));
             //item SIZE size
