@@ -424,8 +424,7 @@ namespace ExportListingSBPlugin
 			DataRow[] sampleSongs = new DataRow[rows];
 			for (int i=0; i<rows; i++)
 				sampleSongs[i] = dr[i];
-			StyleEditor se = new StyleEditor(sampleSongs);
-			se.ShowDialog(this);
+			new StyleEditor(sampleSongs).ShowDialog(this);
 		}
 
 		private void btnOK_Click(object sender, EventArgs e)
