@@ -707,7 +707,7 @@ namespace Galsato.Mark.Ellatec.Plugins.RSSNewsPlugin
 		private void RemoveOldNews()
 		{
 			int RetentionDays;
-			string DataPath;
+			string NewsDir;
 
 			try
 			{
@@ -718,10 +718,10 @@ namespace Galsato.Mark.Ellatec.Plugins.RSSNewsPlugin
 
 				// The folder depends on whether the notes library adds an application folder.
 				if (System.Convert.ToBoolean(cs.Get("Notes Library", "IncludeAppFolder", "False")))
-					DataPath = iPodDrive + @"Notes\" + Application.ProductName + @"\RSS News";
+					NewsDir = iPodDrive + @"Notes\" + Application.ProductName + @"\RSS News";
 				else
-					DataPath = iPodDrive + @"Notes\RSS News";
-				RemoveOldNewsFromDir(DataPath, RetentionDays);
+					NewsDir = iPodDrive + @"Notes\RSS News";
+				RemoveOldNewsFromDir(NewsDir, RetentionDays);
 			}
 			catch (Exception e)
 			{
