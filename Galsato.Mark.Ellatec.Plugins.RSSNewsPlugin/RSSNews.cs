@@ -731,7 +731,7 @@ namespace Galsato.Mark.Ellatec.Plugins.RSSNewsPlugin
 		private void RemoveOldNewsFromDir(String Dir, int RetentionDays)
 		{
 			String[]					Entries;
-			DateTime					FileModified;
+			DateTime					FileCreated;
 			if (Directory.Exists(Dir))
 			{
 				Entries = Directory.GetFileSystemEntries(Dir);
@@ -745,8 +745,8 @@ namespace Galsato.Mark.Ellatec.Plugins.RSSNewsPlugin
 						{
 							// File age is measured from creation time. With 5 days, a file created
 							// on day 1 is deleted once the current time passes day 6.
-							FileModified = File.GetCreationTime(Entry);
-							if (FileModified.AddDays(RetentionDays) < System.DateTime.Now)
+							FileCreated = File.GetCreationTime(Entry);
+							if (FileCreated.AddDays(RetentionDays) < System.DateTime.Now)
 								File.Delete(Entry);
 						}
 						// A subfolder is removed only when it is empty after its own contents have
