@@ -711,13 +711,13 @@ namespace Galsato.Mark.Ellatec.Plugins.RSSNewsPlugin
 
 			try
 			{
-				Libraries.PluginLibrary.SettingsDB		cs = new Galsato.Mark.Ellatec.Libraries.PluginLibrary.SettingsDB();
+				Libraries.PluginLibrary.SettingsDB		settings = new Galsato.Mark.Ellatec.Libraries.PluginLibrary.SettingsDB();
 
 				// The retention period defaults to 5 days.
-				RetentionDays = System.Convert.ToInt32(cs.Get("RSS News", "RetentionDays", "5"));
+				RetentionDays = System.Convert.ToInt32(settings.Get("RSS News", "RetentionDays", "5"));
 
 				// The folder depends on whether the notes library adds an application folder.
-				if (System.Convert.ToBoolean(cs.Get("Notes Library", "IncludeAppFolder", "False")))
+				if (System.Convert.ToBoolean(settings.Get("Notes Library", "IncludeAppFolder", "False")))
 					NewsDir = iPodDrive + @"Notes\" + Application.ProductName + @"\RSS News";
 				else
 					NewsDir = iPodDrive + @"Notes\RSS News";
