@@ -531,8 +531,7 @@ namespace Galsato.Mark.Ellatec.Plugins.RSSNewsPlugin
 												sbBody.Append("Full Story\r\n");
 												sbBody.Append("-----------------\r\n");
 												ProgressUpdate("Synchronizing RSS news feed:\r\n\r\n" + dr["description"].ToString() + "\r\n\r\n" + channel.Items[y].Title + "\r\n\r\nPulling linked page...", iProgress);
-												string body = GetLinkedPage(channel.Items[y].Link.ToString(), channel.Items[y].Title);
-												sbBody.Append(body + "\r\n");
+												sbBody.Append(GetLinkedPage(channel.Items[y].Link.ToString(), channel.Items[y].Title) + "\r\n");
 											}
 
 											Libraries.PluginLibrary.NotesLibrary.TransferNoteToiPod(iPodDrive, channel.Items[y].Title, sbBody.ToString(), @"RSS News\" + dr["description"].ToString());
