@@ -531,8 +531,7 @@ namespace Galsato.Mark.Ellatec.Plugins.RSSNewsPlugin
 												sbBody.Append("Full Story\r\n");
 												sbBody.Append("-----------------\r\n");
 												ProgressUpdate("Synchronizing RSS news feed:\r\n\r\n" + dr["description"].ToString() + "\r\n\r\n" + channel.Items[y].Title + "\r\n\r\nPulling linked page...", iProgress);
-												string body = GetLinkedPage(channel.Items[y].Link.ToString(), channel.Items[y].Title);
-												sbBody.Append(body + "\r\n");
+												sbBody.Append(GetLinkedPage(channel.Items[y].Link.ToString(), channel.Items[y].Title) + "\r\n");
 											}
 
 											Libraries.PluginLibrary.NotesLibrary.TransferNoteToiPod(iPodDrive, channel.Items[y].Title, sbBody.ToString(), @"RSS News\" + dr["description"].ToString());
@@ -707,21 +706,21 @@ namespace Galsato.Mark.Ellatec.Plugins.RSSNewsPlugin
 		private void RemoveOldNews()
 		{
 			int RetentionDays;
-			string DataPath;
+			string NewsDir;
 
 			try
 			{
-				Libraries.PluginLibrary.SettingsDB		cs = new Galsato.Mark.Ellatec.Libraries.PluginLibrary.SettingsDB();
+				Libraries.PluginLibrary.SettingsDB		settings = new Galsato.Mark.Ellatec.Libraries.PluginLibrary.SettingsDB();
 
 				// The retention period defaults to 5 days.
-				RetentionDays = System.Convert.ToInt32(cs.Get("RSS News", "RetentionDays", "5"));
+				RetentionDays = System.Convert.ToInt32(settings.Get("RSS News", "RetentionDays", "5"));
 
 				// The folder depends on whether the notes library adds an application folder.
-				if (System.Convert.ToBoolean(cs.Get("Notes Library", "IncludeAppFolder", "False")))
-					DataPath = iPodDrive + @"Notes\" + Application.ProductName + @"\RSS News";
+				if (System.Convert.ToBoolean(settings.Get("Notes Library", "IncludeAppFolder", "False")))
+					NewsDir = iPodDrive + @"Notes\" + Application.ProductName + @"\RSS News";
 				else
-					DataPath = iPodDrive + @"Notes\RSS News";
-				RemoveOldNewsFromDir(DataPath, RetentionDays);
+					NewsDir = iPodDrive + @"Notes\RSS News";
+				RemoveOldNewsFromDir(NewsDir, RetentionDays);
 			}
 			catch (Exception e)
 			{
@@ -731,7 +730,7 @@ namespace Galsato.Mark.Ellatec.Plugins.RSSNewsPlugin
 		private void RemoveOldNewsFromDir(String Dir, int RetentionDays)
 		{
 			String[]					Entries;
-			DateTime					FileModified;
+			DateTime					FileCreated;
 			if (Directory.Exists(Dir))
 			{
 				Entries = Directory.GetFileSystemEntries(Dir);
@@ -745,8 +744,8 @@ namespace Galsato.Mark.Ellatec.Plugins.RSSNewsPlugin
 						{
 							// File age is measured from creation time. With 5 days, a file created
 							// on day 1 is deleted once the current time passes day 6.
-							FileModified = File.GetCreationTime(Entry);
-							if (FileModified.AddDays(RetentionDays) < System.DateTime.Now)
+							FileCreated = File.GetCreationTime(Entry);
+							if (FileCreated.AddDays(RetentionDays) < System.DateTime.Now)
 								File.Delete(Entry);
 						}
 						// A subfolder is removed only when it is empty after its own contents have
