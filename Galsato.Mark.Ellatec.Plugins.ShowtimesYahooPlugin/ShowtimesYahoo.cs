@@ -308,16 +308,16 @@ namespace Galsato.Mark.Ellatec.Plugins.ShowtimesYahooPlugin
 			bool bAlternate = false;
 			ListViewItem li;
 			this.lvwItems.Items.Clear();
-			foreach (DataRow i in this.ds.Tables[0].Rows)
+			foreach (DataRow dr in this.ds.Tables[0].Rows)
 			{
 				li = new ListViewItem("");
-				li.SubItems.Add(i["id"].ToString());
-				li.SubItems.Add(i["code"].ToString());
-				li.SubItems.Add(i["name"].ToString());
-				li.SubItems.Add(i["location"].ToString());
-				li.SubItems.Add(i["zipcodedescription"].ToString());
-				li.SubItems.Add(i["zipcode"].ToString());
-				li.Checked = Convert.ToBoolean(i["sync"]);
+				li.SubItems.Add(dr["id"].ToString());
+				li.SubItems.Add(dr["code"].ToString());
+				li.SubItems.Add(dr["name"].ToString());
+				li.SubItems.Add(dr["location"].ToString());
+				li.SubItems.Add(dr["zipcodedescription"].ToString());
+				li.SubItems.Add(dr["zipcode"].ToString());
+				li.Checked = Convert.ToBoolean(dr["sync"]);
 
 				// Color every other line
 				if (bAlternate)
@@ -375,17 +375,17 @@ namespace Galsato.Mark.Ellatec.Plugins.ShowtimesYahooPlugin
 					{
 						maxidVal += 1;
 
-						DataRow i = ds.Tables[0].NewRow();
+						DataRow newRow = ds.Tables[0].NewRow();
 
-						i["id"] = maxidVal;
-						i["code"] = row["code"].ToString();
-						i["name"] = row["name"].ToString();
-						i["location"] = row["location"].ToString();
-						i["zipcode"] = zipCode;
-						i["zipcodedescription"] = description;
-						i["sync"] = false;
+						newRow["id"] = maxidVal;
+						newRow["code"] = row["code"].ToString();
+						newRow["name"] = row["name"].ToString();
+						newRow["location"] = row["location"].ToString();
+						newRow["zipcode"] = zipCode;
+						newRow["zipcodedescription"] = description;
+						newRow["sync"] = false;
 
-						this.ds.Tables[0].Rows.Add(i);
+						this.ds.Tables[0].Rows.Add(newRow);
 						// Saves and refreshes once per added theater, so a failure partway still
 						// keeps the rows added so far.
 						Save();
@@ -433,8 +433,8 @@ namespace Galsato.Mark.Ellatec.Plugins.ShowtimesYahooPlugin
 			// Keep track of progress
 			int curValue = 0;
 			int maxValue = 0;
-			foreach (DataRow i in this.ds.Tables[0].Rows)
-				if (Convert.ToBoolean(i["sync"])) maxValue += 1;
+			foreach (DataRow dr in this.ds.Tables[0].Rows)
+				if (Convert.ToBoolean(dr["sync"])) maxValue += 1;
 
 			try
 			{
