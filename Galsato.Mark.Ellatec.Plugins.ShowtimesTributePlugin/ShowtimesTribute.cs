@@ -565,8 +565,8 @@ namespace Galsato.Mark.Ellatec.Plugins.ShowtimesTributePlugin
 					string province;
 					int ithelper;
 					string fileNameSpace;
-					string notename;
-					string note;
+					string dirname;
+					string notefile;
 
 					//Write each line to the iPod, in the best fashion as specified
 					foreach (DataRow dtdr in dt.Rows) 
@@ -598,22 +598,22 @@ namespace Galsato.Mark.Ellatec.Plugins.ShowtimesTributePlugin
 										// Slashes and backslashes in the short date become dashes
 										// so the date works as a folder name, e.g. 12/27/2002
 										// becomes 12-27-2002.
-										notename = ((DateTime)dtdr["date"]).ToShortDateString().Replace(@"\", "-").Replace("/", "-") + fileNameSpace + theater;
-										note = dtdr["moviename"].ToString();
+										dirname = ((DateTime)dtdr["date"]).ToShortDateString().Replace(@"\", "-").Replace("/", "-") + fileNameSpace + theater;
+										notefile = dtdr["moviename"].ToString();
 									}
 									else 
 									{
 										if (orgSetting == "B") fileNameSpace = @"\By Movie\";
 										else fileNameSpace = @"\";
 
-										notename = ((DateTime)dtdr["date"]).ToShortDateString().Replace(@"\", "-").Replace("/", "-") + fileNameSpace + dtdr["moviename"].ToString();
-										note = theater;
+										dirname = ((DateTime)dtdr["date"]).ToShortDateString().Replace(@"\", "-").Replace("/", "-") + fileNameSpace + dtdr["moviename"].ToString();
+										notefile = theater;
 									}
 
 									// The whole path passes through MakeValidFileSystemName, since
 									// theater and movie names come straight from the downloaded
 									// page.
-									notename = Utilities.MakeValidFileSystemName(notename, true);
+									dirname = Utilities.MakeValidFileSystemName(dirname, true);
 									//Create the time information
 									StringBuilder sb = new StringBuilder();
 									sb.Append("Date:     " + ((DateTime)dtdr["date"]).ToShortDateString() + "\r\n\r\n");
@@ -626,7 +626,7 @@ namespace Galsato.Mark.Ellatec.Plugins.ShowtimesTributePlugin
 									sb.Append("Showtime: " + dtdr["showtimes"].ToString() + "\r\n\r\n");
 
 									//Save this to disk
-									NotesLibrary.TransferNoteToiPod(iPodDrive, note, sb.ToString(), @"Showtimes - Tribute\" + notename);
+									NotesLibrary.TransferNoteToiPod(iPodDrive, notefile, sb.ToString(), @"Showtimes - Tribute\" + dirname);
 								}
 							}
 						}
