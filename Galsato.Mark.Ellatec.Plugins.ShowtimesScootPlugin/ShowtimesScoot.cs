@@ -774,8 +774,7 @@ namespace Galsato.Mark.Ellatec.Plugins.ShowtimesScootPlugin
 		#region Settings Tab
 		private void btnSettings_Click(object sender, System.EventArgs e)
 		{
-			Settings frmSettings = new Settings();
-			frmSettings.ShowDialog();
+			new Settings().ShowDialog();
 		}
 
 		#endregion
