@@ -403,8 +403,7 @@ namespace Galsato.Mark.Ellatec.Plugins.ShowtimesTributePlugin
 
 		private void btnSettings_Click(object sender, System.EventArgs e) 
 		{
-			Settings s = new Settings();
-			s.ShowDialog();
+			new Settings().ShowDialog();
 		}
 
 		private void btnSync_Click(object sender, System.EventArgs e) 
