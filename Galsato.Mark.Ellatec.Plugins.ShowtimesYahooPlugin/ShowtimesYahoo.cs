@@ -699,8 +699,7 @@ namespace Galsato.Mark.Ellatec.Plugins.ShowtimesYahooPlugin
 
 		private void btnSettings_Click(object sender, System.EventArgs e)
 		{
-			Settings dialog = new Settings();
-			dialog.ShowDialog();
+			new Settings().ShowDialog();
 		}
 
 		private void btnSync_Click(object sender, System.EventArgs e)
