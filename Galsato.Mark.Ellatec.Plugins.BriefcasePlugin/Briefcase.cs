@@ -452,25 +452,25 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 				if (drs.Length > 0)
 				{
 					DataRow dr = drs[0];
-					Edit e2 = new Edit();
-					e2.Description = dr["description"].ToString();
-					e2.Path = dr["path"].ToString();
-					e2.IncludeSubFolders = Convert.ToBoolean(dr["includesubdirs"]);
-					e2.IsFile = Convert.ToBoolean(dr["file"]);
-					e2.iPodDrive = iPodDrive;
-					e2.DestinationFolder = dr["destinationfolder"].ToString();
+					Edit edit = new Edit();
+					edit.Description = dr["description"].ToString();
+					edit.Path = dr["path"].ToString();
+					edit.IncludeSubFolders = Convert.ToBoolean(dr["includesubdirs"]);
+					edit.IsFile = Convert.ToBoolean(dr["file"]);
+					edit.iPodDrive = iPodDrive;
+					edit.DestinationFolder = dr["destinationfolder"].ToString();
 
 					// Only editable fields are written back; the file flag keeps its value.
-					if (e2.ShowDialog() == DialogResult.OK)
+					if (edit.ShowDialog() == DialogResult.OK)
 					{
-						dr["description"] = e2.Description;
-						dr["path"] = e2.Path;
-						dr["includesubdirs"] = e2.IncludeSubFolders;
-						dr["destinationfolder"] = e2.DestinationFolder;
+						dr["description"] = edit.Description;
+						dr["path"] = edit.Path;
+						dr["includesubdirs"] = edit.IncludeSubFolders;
+						dr["destinationfolder"] = edit.DestinationFolder;
 						Save();
 						RefreshData();
 					}
-					e2.Dispose();
+					edit.Dispose();
 				}
 			}
 		}
