@@ -697,15 +697,15 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 			{
 				// This stays true only when no existing row has the same path, so duplicates are
 				// skipped.
-				bool found = true;
+				bool isNew = true;
 				foreach (DataRow dr in ds.Tables[0].Rows)
 					if (dr["path"].ToString() == FileName)
 				{
-					found = false;
+					isNew = false;
 					break;
 				}
 
-				if (found)
+				if (isNew)
 				{
 					Id ++;
 					
