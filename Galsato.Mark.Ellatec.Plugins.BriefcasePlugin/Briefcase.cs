@@ -604,8 +604,8 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 					}
 				if (Recursive)
 				{
-					foreach (string Directory2 in Directory.GetDirectories(DirPath))
-						CopyDirectory(BriefcaseDescription, Directory2, InitialDirectory, Recursive, DestinationFolder);
+					foreach (string SubDirectory in Directory.GetDirectories(DirPath))
+						CopyDirectory(BriefcaseDescription, SubDirectory, InitialDirectory, Recursive, DestinationFolder);
 				}
 			}
 			catch (Exception x)
