@@ -506,19 +506,19 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 					bool includesubs = Convert.ToBoolean(dr["includesubdirs"]);
 					string destfolder = dr["destinationfolder"].ToString();
 					// Runs on a copy per row; the stored destination stays relative.
-					int x = destfolder.IndexOf("\\");
+					int index = destfolder.IndexOf("\\");
 					// Stored destinations are relative with a leading device segment, so
 					// everything up to the first backslash is dropped and iPodDrive is put in its
 					// place. For example, "iPod\\Briefcase" becomes iPodDrive+"Briefcase". With no
 					// backslash, IndexOf gives -1 and the whole string is kept.
-					destfolder = iPodDrive+destfolder.Substring(x+1);
+					destfolder = iPodDrive+destfolder.Substring(index+1);
 
 					ProgressUpdate("Briefcase item:\r\n"+desc, i);
 
 					if (file)
 					{
-						x= path.LastIndexOfAny(new char[] {'\\', '/'});
-						string filename = path.Substring(x+1);
+						index= path.LastIndexOfAny(new char[] {'\\', '/'});
+						string filename = path.Substring(index+1);
 						
 						// The default Briefcase folder gets a subfolder named after the entry
 						// description so that entries do not collide. Custom destinations receive
