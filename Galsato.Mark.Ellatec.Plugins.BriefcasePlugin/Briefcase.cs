@@ -484,10 +484,10 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 		{
 			SettingsDB Settings = new SettingsDB();
 			int i = 0;
-			int ic= 0;
+			int itemCount= 0;
 			foreach (DataRow dr in ds.Tables[0].Rows)
 				if (Convert.ToBoolean(dr["sync"]))
-					ic++;
+					itemCount++;
 
 			// The table is rebuilt on every sync and lists only the files seen in this run.
 			copiedFilesTable = new DataTable("copiedfiles");
@@ -495,7 +495,7 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 
 			try
 			{
-				ProgressStart("Synchronizing...", "Briefcase items...", 0, ic, 0, true);
+				ProgressStart("Synchronizing...", "Briefcase items...", 0, itemCount, 0, true);
 				foreach (DataRow dr in ds.Tables[0].Rows)
 					if (GetProgressCancelled() == false && Convert.ToBoolean(dr["sync"]))
 				{
