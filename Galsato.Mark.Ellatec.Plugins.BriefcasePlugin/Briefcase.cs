@@ -429,8 +429,7 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 
 			if (Data != null)
 			{
-				String[] FileList = (String[])Data;
-				AddItems(FileList);
+				AddItems((String[])Data);
 			}
 		}
 
@@ -618,8 +617,7 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 
 		private void CleanDirectory(string DirectoryName)
 		{
-			string[] fileNames = Directory.GetFiles(DirectoryName);
-			foreach (string FileName in fileNames)
+			foreach (string FileName in Directory.GetFiles(DirectoryName))
 			{
 				// Paths are compared with \ separators (a listing may give /). Single quotes are
 				// doubled because the path is embedded in a DataTable filter expression.
@@ -631,8 +629,7 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 				}
 			}
 
-			string[] DirNames = Directory.GetDirectories(DirectoryName);
-			foreach (string Dir in DirNames)
+			foreach (string Dir in Directory.GetDirectories(DirectoryName))
 			{
 				// Children are cleaned first so that a folder emptied by this pass can itself be
 				// removed.
@@ -658,8 +655,7 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 			ofdAdd.Title = "Select files to add to your Briefcase.";
 			if (ofdAdd.ShowDialog() == DialogResult.OK)
 			{
-				string[] FileList = ofdAdd.FileNames;
-				AddItems(FileList);
+				AddItems(ofdAdd.FileNames);
 			}
 		}
 
@@ -669,8 +665,7 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 
 			if (fbdAdd.ShowDialog() == DialogResult.OK)
 			{
-				string[] FileList = new string[]{fbdAdd.SelectedPath};
-				AddItems(FileList);
+				AddItems(new string[]{fbdAdd.SelectedPath});
 			}
 		}
 		
