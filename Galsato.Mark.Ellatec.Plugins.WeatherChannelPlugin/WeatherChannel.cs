@@ -627,9 +627,9 @@ namespace Galsato.Mark.Ellatec.Plugins.WeatherChannelPlugin
 							else // Download Error
 								MessageBox.Show (rss.Substring(6), "Web Download Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						}
-						catch (Exception frank)
+						catch (Exception ex)
 						{
-							MessageBox.Show (frank.Message, "Transfer Weather Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+							MessageBox.Show (ex.Message, "Transfer Weather Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						}
 					}
 				}
