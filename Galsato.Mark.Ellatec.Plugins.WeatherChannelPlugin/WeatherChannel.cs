@@ -479,24 +479,24 @@ namespace Galsato.Mark.Ellatec.Plugins.WeatherChannelPlugin
 						string code = dr["code"].ToString();
 						int days = Convert.ToInt32(dr["days"]);
 						string tempScale;
-						string tempType;
-						string distType;
 						string distScale;
+						string speedScale;
+						string pressureScale;
 						// Any value other than "METRIC" (case-insensitive), including an empty
 						// scale, falls back to Fahrenheit, miles and inches.
 						if (dr["scale"].ToString().ToUpper() == "METRIC")
 						{
 							tempScale = "C";
-							tempType = "k";
-							distType = "k";
-							distScale = "m";
+							distScale = "k";
+							speedScale = "k";
+							pressureScale = "m";
 						}
 						else
 						{
 							tempScale = "F";
-							tempType = "m";
-							distType = "m";
-							distScale = "i";
+							distScale = "m";
+							speedScale = "m";
+							pressureScale = "i";
 						}
 						
 						try
@@ -507,12 +507,12 @@ namespace Galsato.Mark.Ellatec.Plugins.WeatherChannelPlugin
 							// parameters is always appended.
 							if (tempScale.Length > 0)
 								tempURL += "&ut=" + tempScale;
-							if (tempType.Length > 0)
-								tempURL += "&ud=" + tempType;
-							if (distType.Length > 0)
-								tempURL += "&us=" + distType;
 							if (distScale.Length > 0)
-								tempURL += "&up=" + distScale;
+								tempURL += "&ud=" + distScale;
+							if (speedScale.Length > 0)
+								tempURL += "&us=" + speedScale;
+							if (pressureScale.Length > 0)
+								tempURL += "&up=" + pressureScale;
 							string rss = lib.WebDownloadToString(tempURL);
 							// A download failure is reported as a string beginning with "ERROR:";
 							// Substring(6) below strips exactly that six-character prefix for the
