@@ -304,7 +304,7 @@ namespace Galsato.Mark.Ellatec.Plugins.WeatherChannelPlugin
 		private void RefreshData()
 		{
 			// Prep Data
-			bool row = false;
+			bool tinted = false;
 			lvwItems.Items.Clear();
 
 			// Fill Channels
@@ -320,12 +320,12 @@ namespace Galsato.Mark.Ellatec.Plugins.WeatherChannelPlugin
 				item.SubItems.Add(dr["description"].ToString());
 				item.Checked = Convert.ToBoolean(dr["sync"]);
 				// The tint applies to the whole row because UseItemStyleForSubItems is set below.
-				if (row)
+				if (tinted)
 					item.BackColor = Color.FromArgb(237, 243, 254);
 				else
 					item.BackColor = Color.White;
 				// Toggling after each row alternates the background so every second row is tinted.
-				row = !row;
+				tinted = !tinted;
 				item.UseItemStyleForSubItems = true;
 				lvwItems.Items.Add (item);
 			}
