@@ -699,8 +699,7 @@ namespace Galsato.Mark.Ellatec.Plugins.WeatherChannelPlugin
 						sb.Append ("Sunset: " + suns + "\r\n");
 
 						// Parts
-						XmlNodeList parts = node.SelectNodes("part");
-						foreach (XmlNode part in parts)
+						foreach (XmlNode part in node.SelectNodes("part"))
 						{
 							string p = part.Attributes.GetNamedItem("p").InnerText;
 							// Only parts marked "d" or "n" are written; any other part value is
