@@ -429,8 +429,7 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 
 			if (Data != null)
 			{
-				String[] FileList = (String[])Data;
-				AddItems(FileList);
+				AddItems((String[])Data);
 			}
 		}
 
@@ -452,25 +451,25 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 				if (drs.Length > 0)
 				{
 					DataRow dr = drs[0];
-					Edit e2 = new Edit();
-					e2.Description = dr["description"].ToString();
-					e2.Path = dr["path"].ToString();
-					e2.IncludeSubFolders = Convert.ToBoolean(dr["includesubdirs"]);
-					e2.IsFile = Convert.ToBoolean(dr["file"]);
-					e2.iPodDrive = iPodDrive;
-					e2.DestinationFolder = dr["destinationfolder"].ToString();
+					Edit edit = new Edit();
+					edit.Description = dr["description"].ToString();
+					edit.Path = dr["path"].ToString();
+					edit.IncludeSubFolders = Convert.ToBoolean(dr["includesubdirs"]);
+					edit.IsFile = Convert.ToBoolean(dr["file"]);
+					edit.iPodDrive = iPodDrive;
+					edit.DestinationFolder = dr["destinationfolder"].ToString();
 
 					// Only editable fields are written back; the file flag keeps its value.
-					if (e2.ShowDialog() == DialogResult.OK)
+					if (edit.ShowDialog() == DialogResult.OK)
 					{
-						dr["description"] = e2.Description;
-						dr["path"] = e2.Path;
-						dr["includesubdirs"] = e2.IncludeSubFolders;
-						dr["destinationfolder"] = e2.DestinationFolder;
+						dr["description"] = edit.Description;
+						dr["path"] = edit.Path;
+						dr["includesubdirs"] = edit.IncludeSubFolders;
+						dr["destinationfolder"] = edit.DestinationFolder;
 						Save();
 						RefreshData();
 					}
-					e2.Dispose();
+					edit.Dispose();
 				}
 			}
 		}
@@ -484,10 +483,10 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 		{
 			SettingsDB Settings = new SettingsDB();
 			int i = 0;
-			int ic= 0;
+			int itemCount= 0;
 			foreach (DataRow dr in ds.Tables[0].Rows)
 				if (Convert.ToBoolean(dr["sync"]))
-					ic++;
+					itemCount++;
 
 			// The table is rebuilt on every sync and lists only the files seen in this run.
 			copiedFilesTable = new DataTable("copiedfiles");
@@ -495,7 +494,7 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 
 			try
 			{
-				ProgressStart("Synchronizing...", "Briefcase items...", 0, ic, 0, true);
+				ProgressStart("Synchronizing...", "Briefcase items...", 0, itemCount, 0, true);
 				foreach (DataRow dr in ds.Tables[0].Rows)
 					if (GetProgressCancelled() == false && Convert.ToBoolean(dr["sync"]))
 				{
@@ -506,19 +505,19 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 					bool includesubs = Convert.ToBoolean(dr["includesubdirs"]);
 					string destfolder = dr["destinationfolder"].ToString();
 					// Runs on a copy per row; the stored destination stays relative.
-					int x = destfolder.IndexOf("\\");
+					int index = destfolder.IndexOf("\\");
 					// Stored destinations are relative with a leading device segment, so
 					// everything up to the first backslash is dropped and iPodDrive is put in its
 					// place. For example, "iPod\\Briefcase" becomes iPodDrive+"Briefcase". With no
 					// backslash, IndexOf gives -1 and the whole string is kept.
-					destfolder = iPodDrive+destfolder.Substring(x+1);
+					destfolder = iPodDrive+destfolder.Substring(index+1);
 
 					ProgressUpdate("Briefcase item:\r\n"+desc, i);
 
 					if (file)
 					{
-						x= path.LastIndexOfAny(new char[] {'\\', '/'});
-						string filename = path.Substring(x+1);
+						index= path.LastIndexOfAny(new char[] {'\\', '/'});
+						string filename = path.Substring(index+1);
 						
 						// The default Briefcase folder gets a subfolder named after the entry
 						// description so that entries do not collide. Custom destinations receive
@@ -604,8 +603,8 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 					}
 				if (Recursive)
 				{
-					foreach (string Directory2 in Directory.GetDirectories(DirPath))
-						CopyDirectory(BriefcaseDescription, Directory2, InitialDirectory, Recursive, DestinationFolder);
+					foreach (string SubDirectory in Directory.GetDirectories(DirPath))
+						CopyDirectory(BriefcaseDescription, SubDirectory, InitialDirectory, Recursive, DestinationFolder);
 				}
 			}
 			catch (Exception x)
@@ -618,8 +617,7 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 
 		private void CleanDirectory(string DirectoryName)
 		{
-			string[] fileNames = Directory.GetFiles(DirectoryName);
-			foreach (string FileName in fileNames)
+			foreach (string FileName in Directory.GetFiles(DirectoryName))
 			{
 				// Paths are compared with \ separators (a listing may give /). Single quotes are
 				// doubled because the path is embedded in a DataTable filter expression.
@@ -631,8 +629,7 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 				}
 			}
 
-			string[] DirNames = Directory.GetDirectories(DirectoryName);
-			foreach (string Dir in DirNames)
+			foreach (string Dir in Directory.GetDirectories(DirectoryName))
 			{
 				// Children are cleaned first so that a folder emptied by this pass can itself be
 				// removed.
@@ -658,8 +655,7 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 			ofdAdd.Title = "Select files to add to your Briefcase.";
 			if (ofdAdd.ShowDialog() == DialogResult.OK)
 			{
-				string[] FileList = ofdAdd.FileNames;
-				AddItems(FileList);
+				AddItems(ofdAdd.FileNames);
 			}
 		}
 
@@ -669,8 +665,7 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 
 			if (fbdAdd.ShowDialog() == DialogResult.OK)
 			{
-				string[] FileList = new string[]{fbdAdd.SelectedPath};
-				AddItems(FileList);
+				AddItems(new string[]{fbdAdd.SelectedPath});
 			}
 		}
 		
@@ -697,15 +692,15 @@ namespace Galsato.Mark.Ellatec.Plugins.BriefcasePlugin
 			{
 				// This stays true only when no existing row has the same path, so duplicates are
 				// skipped.
-				bool found = true;
+				bool isNew = true;
 				foreach (DataRow dr in ds.Tables[0].Rows)
 					if (dr["path"].ToString() == FileName)
 				{
-					found = false;
+					isNew = false;
 					break;
 				}
 
-				if (found)
+				if (isNew)
 				{
 					Id ++;
 					

@@ -304,7 +304,7 @@ namespace Galsato.Mark.Ellatec.Plugins.WeatherChannelPlugin
 		private void RefreshData()
 		{
 			// Prep Data
-			bool row = false;
+			bool tinted = false;
 			lvwItems.Items.Clear();
 
 			// Fill Channels
@@ -320,12 +320,12 @@ namespace Galsato.Mark.Ellatec.Plugins.WeatherChannelPlugin
 				item.SubItems.Add(dr["description"].ToString());
 				item.Checked = Convert.ToBoolean(dr["sync"]);
 				// The tint applies to the whole row because UseItemStyleForSubItems is set below.
-				if (row)
+				if (tinted)
 					item.BackColor = Color.FromArgb(237, 243, 254);
 				else
 					item.BackColor = Color.White;
 				// Toggling after each row alternates the background so every second row is tinted.
-				row = !row;
+				tinted = !tinted;
 				item.UseItemStyleForSubItems = true;
 				lvwItems.Items.Add (item);
 			}
@@ -479,24 +479,24 @@ namespace Galsato.Mark.Ellatec.Plugins.WeatherChannelPlugin
 						string code = dr["code"].ToString();
 						int days = Convert.ToInt32(dr["days"]);
 						string tempScale;
-						string tempType;
-						string distType;
 						string distScale;
+						string speedScale;
+						string pressureScale;
 						// Any value other than "METRIC" (case-insensitive), including an empty
 						// scale, falls back to Fahrenheit, miles and inches.
 						if (dr["scale"].ToString().ToUpper() == "METRIC")
 						{
 							tempScale = "C";
-							tempType = "k";
-							distType = "k";
-							distScale = "m";
+							distScale = "k";
+							speedScale = "k";
+							pressureScale = "m";
 						}
 						else
 						{
 							tempScale = "F";
-							tempType = "m";
-							distType = "m";
-							distScale = "i";
+							distScale = "m";
+							speedScale = "m";
+							pressureScale = "i";
 						}
 						
 						try
@@ -507,12 +507,12 @@ namespace Galsato.Mark.Ellatec.Plugins.WeatherChannelPlugin
 							// parameters is always appended.
 							if (tempScale.Length > 0)
 								tempURL += "&ut=" + tempScale;
-							if (tempType.Length > 0)
-								tempURL += "&ud=" + tempType;
-							if (distType.Length > 0)
-								tempURL += "&us=" + distType;
 							if (distScale.Length > 0)
-								tempURL += "&up=" + distScale;
+								tempURL += "&ud=" + distScale;
+							if (speedScale.Length > 0)
+								tempURL += "&us=" + speedScale;
+							if (pressureScale.Length > 0)
+								tempURL += "&up=" + pressureScale;
 							string rss = lib.WebDownloadToString(tempURL);
 							// A download failure is reported as a string beginning with "ERROR:";
 							// Substring(6) below strips exactly that six-character prefix for the
@@ -627,9 +627,9 @@ namespace Galsato.Mark.Ellatec.Plugins.WeatherChannelPlugin
 							else // Download Error
 								MessageBox.Show (rss.Substring(6), "Web Download Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						}
-						catch (Exception frank)
+						catch (Exception ex)
 						{
-							MessageBox.Show (frank.Message, "Transfer Weather Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+							MessageBox.Show (ex.Message, "Transfer Weather Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						}
 					}
 				}
@@ -699,8 +699,7 @@ namespace Galsato.Mark.Ellatec.Plugins.WeatherChannelPlugin
 						sb.Append ("Sunset: " + suns + "\r\n");
 
 						// Parts
-						XmlNodeList parts = node.SelectNodes("part");
-						foreach (XmlNode part in parts)
+						foreach (XmlNode part in node.SelectNodes("part"))
 						{
 							string p = part.Attributes.GetNamedItem("p").InnerText;
 							// Only parts marked "d" or "n" are written; any other part value is
