@@ -701,17 +701,17 @@ namespace Galsato.Mark.Ellatec.Plugins.SongBrowserPlugin
 				if(t.FullName == ControlName) 
 				{
 					// Create user control
-					iPodSongsPlugin CL = (iPodSongsPlugin)myDLL.CreateInstance(ControlName);
+					iPodSongsPlugin songsPlugin = (iPodSongsPlugin)myDLL.CreateInstance(ControlName);
 					// Add a sub menu to the action button
-					ctxActions.MenuItems.Add(CL.Caption, new EventHandler(this.ActionMenu_Click));
-					actionPlugins.Add(CL);
+					ctxActions.MenuItems.Add(songsPlugin.Caption, new EventHandler(this.ActionMenu_Click));
+					actionPlugins.Add(songsPlugin);
 
-					CL.ProgressStart+=new ProgressStartDelegate(SongPlugIn_ProgressStart);
-					CL.ProgressUpdate+=new ProgressUpdateDelegate(SongPlugIn_ProgressUpdate);
-					CL.ProgressStop+=new ProgressStopDelegate(SongPlugIn_ProgressStop);
-					CL.MessageStart+=new MessageStartDelegate(SongPlugIn_MessageStart);
-					CL.MessageUpdate+=new MessageUpdateDelegate(SongPlugIn_MessageUpdate);
-					CL.MessageStop+=new MessageStopDelegate(SongPlugIn_MessageStop);
+					songsPlugin.ProgressStart+=new ProgressStartDelegate(SongPlugIn_ProgressStart);
+					songsPlugin.ProgressUpdate+=new ProgressUpdateDelegate(SongPlugIn_ProgressUpdate);
+					songsPlugin.ProgressStop+=new ProgressStopDelegate(SongPlugIn_ProgressStop);
+					songsPlugin.MessageStart+=new MessageStartDelegate(SongPlugIn_MessageStart);
+					songsPlugin.MessageUpdate+=new MessageUpdateDelegate(SongPlugIn_MessageUpdate);
+					songsPlugin.MessageStop+=new MessageStopDelegate(SongPlugIn_MessageStop);
 				}
 			}
 		}
@@ -1171,17 +1171,17 @@ namespace Galsato.Mark.Ellatec.Plugins.SongBrowserPlugin
 				// because AddPlugIn adds each menu item and its plugin together, in the same
 				// order.
 				int index = smi.Index;
-				iPodSongsPlugin CL = (iPodSongsPlugin)actionPlugins[index];
+				iPodSongsPlugin songsPlugin = (iPodSongsPlugin)actionPlugins[index];
 				actionPlugin = new ActionPlugin();
 				// Set the parent to the action window
-				CL.Parent = actionPlugin;
-				CL.iPodDrive = iPodDrive;
-				CL.Close+=new CloseDelegate(ActionPlugin_Close);
-				CL.SongTable = SelectedSongsTable;
-				CL.GetProgressCancelled+=new GetProgressCancelledDelegate(this.GetProgressCancelled);
-				CL.SetProgressCancelled+=new SetProgressCancelledDelegate(this.SetProgressCancelled);
-				actionPlugin.ClientSize = CL.Size;
-				actionPlugin.Text = CL.Caption;
+				songsPlugin.Parent = actionPlugin;
+				songsPlugin.iPodDrive = iPodDrive;
+				songsPlugin.Close+=new CloseDelegate(ActionPlugin_Close);
+				songsPlugin.SongTable = SelectedSongsTable;
+				songsPlugin.GetProgressCancelled+=new GetProgressCancelledDelegate(this.GetProgressCancelled);
+				songsPlugin.SetProgressCancelled+=new SetProgressCancelledDelegate(this.SetProgressCancelled);
+				actionPlugin.ClientSize = songsPlugin.Size;
+				actionPlugin.Text = songsPlugin.Caption;
 				actionPlugin.ShowDialog();
 			}
 			else 
