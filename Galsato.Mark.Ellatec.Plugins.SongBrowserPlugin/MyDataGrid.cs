@@ -39,8 +39,7 @@ namespace Galsato.Mark.Ellatec.Plugins.SongBrowserPlugin
 		{
 			try{
 				if(e.Button == System.Windows.Forms.MouseButtons.Left){
-					Point p = new Point(e.X,e.Y);
-					HitTestInfo h = this.HitTest(p);
+					HitTestInfo h = this.HitTest(new Point(e.X,e.Y));
 					switch(h.Type)
 					{
 						case System.Windows.Forms.DataGrid.HitTestType.Cell:

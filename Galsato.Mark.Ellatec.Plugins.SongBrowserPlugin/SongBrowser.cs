@@ -592,8 +592,7 @@ namespace Galsato.Mark.Ellatec.Plugins.SongBrowserPlugin
 			GetiPodSongs();
 
 			Plugin p = new Plugin();
-			DataTable dt = p.GetPluginTable();
-			foreach (DataRow r in dt.Rows)
+			foreach (DataRow r in p.GetPluginTable().Rows)
 			{
 				try
 				{
@@ -1054,8 +1053,7 @@ namespace Galsato.Mark.Ellatec.Plugins.SongBrowserPlugin
 
 		private DataTable SelectDistinct(string ReturnedTableName, DataTable SourceTable, string FieldName, string NullDisplayValue) 
 		{
-			DataView dv = new DataView(SourceTable);
-			return SelectDistinct(ReturnedTableName, dv, FieldName, NullDisplayValue);
+			return SelectDistinct(ReturnedTableName, new DataView(SourceTable), FieldName, NullDisplayValue);
 		}
 
 		/// <summary>
@@ -1170,8 +1168,7 @@ namespace Galsato.Mark.Ellatec.Plugins.SongBrowserPlugin
 				// The menu item's position is used as an index into actionPlugins. This holds only
 				// because AddPlugIn adds each menu item and its plugin together, in the same
 				// order.
-				int index = smi.Index;
-				iPodSongsPlugin songsPlugin = (iPodSongsPlugin)actionPlugins[index];
+				iPodSongsPlugin songsPlugin = (iPodSongsPlugin)actionPlugins[smi.Index];
 				actionPlugin = new ActionPlugin();
 				// Set the parent to the action window
 				songsPlugin.Parent = actionPlugin;
