@@ -703,7 +703,7 @@ namespace Galsato.Mark.Ellatec.Plugins.ExportMusicSBPlugin
 																iPl = (IITUserPlaylist) itApp.CreatePlaylist(playlistName);
 															}
 
-															IITOperationStatus  pStatus = (IITOperationStatus ) iPl.AddFile(destinationFile);
+															IITOperationStatus  pStatus = iPl.AddFile(destinationFile);
 
 															if (pStatus != null)
 															{
