@@ -794,8 +794,7 @@ namespace Galsato.Mark.Ellatec.Plugins.ExportMusicSBPlugin
 			songTableSampleRow["year"] = "2003";
 			songTableSampleRow["bitrate"] = "128";
 
-			string sampleOutput = ExportMusic.EncodePathFileName(songTableSampleRow, folderRoot, filenameFormat, directoryFormat, true);
-			this.txtSample.Text = sampleOutput;
+			this.txtSample.Text = ExportMusic.EncodePathFileName(songTableSampleRow, folderRoot, filenameFormat, directoryFormat, true);
 		}
 
 		private void SaveSettings()

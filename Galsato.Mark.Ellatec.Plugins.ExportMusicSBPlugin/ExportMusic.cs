@@ -368,8 +368,7 @@ namespace Galsato.Mark.Ellatec.Plugins.ExportMusicSBPlugin
 			dlgBrowse.Description = "Select the directory where you want to copy the iPod's music files.";
 			dlgBrowse.SelectedPath = txtDestination.Text.Trim();
 
-			DialogResult result = dlgBrowse.ShowDialog();
-			if (result != DialogResult.Cancel) 
+			if (dlgBrowse.ShowDialog() != DialogResult.Cancel) 
 			{
 				txtDestination.Text = dlgBrowse.SelectedPath;
 				GetAvailableSpace ();
@@ -568,8 +567,7 @@ namespace Galsato.Mark.Ellatec.Plugins.ExportMusicSBPlugin
 														try
 														{
 															iTunesApp iTunes = new iTunesApp();
-															IITLibraryPlaylist primaryPlaylist = iTunes.LibraryPlaylist;
-															IITTrackCollection tracks = primaryPlaylist.Search(Song["title"].ToString(), ITPlaylistSearchField.ITPlaylistSearchFieldSongNames);	
+															IITTrackCollection tracks = iTunes.LibraryPlaylist.Search(Song["title"].ToString(), ITPlaylistSearchField.ITPlaylistSearchFieldSongNames);	
 															
 															
 															foreach (IITTrack track in tracks)
@@ -690,8 +688,7 @@ namespace Galsato.Mark.Ellatec.Plugins.ExportMusicSBPlugin
 
 															ProgressUpdate (Song["title"].ToString() + "\r\n\r\ninto iTunes Library", index);
 															iTunesApp itApp = new iTunesApp();
-															IITSource itSource = itApp.LibrarySource;
-															IITPlaylistCollection itPlC = itSource.Playlists;
+															IITPlaylistCollection itPlC = itApp.LibrarySource.Playlists;
 															// The playlist is looked up again for every song and
 															// created only when it does not exist yet, so all
 															// songs in a run land in one playlist with this
