@@ -863,10 +863,10 @@ namespace Galsato.Mark.Ellatec.Plugins.ExportMusicSBPlugin
 
 					try
 					{
-						int trackSingleDigit = Convert.ToInt32(Song["track"]);						
+						int trackNumber = Convert.ToInt32(Song["track"]);						
 						// %T always gives the track number as two digits, such as 3 becoming "03".
 						// It gives "??" when the track field is not a number.
-						shortFile = shortFile.Replace("%T",trackSingleDigit.ToString("00"));						
+						shortFile = shortFile.Replace("%T",trackNumber.ToString("00"));						
 					}
 					catch
 					{
