@@ -616,7 +616,7 @@ namespace Galsato.Mark.Ellatec.Plugins.ExportMusicSBPlugin
 			string customFilename = settingsLib.Get("Export Music", "TransferCustomFilename", "");
 			string customDirectoryOption = settingsLib.Get("Export Music", "TransferDirectoryOption", "0");
 			string customDirectory = settingsLib.Get("Export Music", "TransferCustomDirectory", "%g\\%a\\%b");
-			bool mediaSize = Convert.ToBoolean(settingsLib.Get("Export Music", "TransferOrgBySize", "false"));
+			bool organizeBySize = Convert.ToBoolean(settingsLib.Get("Export Music", "TransferOrgBySize", "false"));
 			// The default equals the 74-minute CD-R row, so a first run selects that entry.
 			decimal mediaGroup = Convert.ToDecimal(settingsLib.Get("Export Music", "TransferOrgMedium", "681984000"));
 			decimal mediaBytes = Convert.ToDecimal(settingsLib.Get("Export Music", "TransferOrgSize", "681984000"));
@@ -636,7 +636,7 @@ namespace Galsato.Mark.Ellatec.Plugins.ExportMusicSBPlugin
 			this.chkNewSongsOnly.Checked = newSongsOnly;
 			this.txtPlaylistName.Text = playlistName;
 			this.chkDeleteAfteriTunes.Checked = deleteAfteriTunes;
-			chkOrganizeBySize.Checked = mediaSize;
+			chkOrganizeBySize.Checked = organizeBySize;
 			// The combo's bytes column is Decimal, so a decimal here matches a row's value.
 			// Selecting a preset copies its size into nudOtherSize through the handler. The next
 			// line then writes the saved byte count last.
