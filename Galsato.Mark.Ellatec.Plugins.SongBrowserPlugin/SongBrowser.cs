@@ -1066,7 +1066,7 @@ namespace Galsato.Mark.Ellatec.Plugins.SongBrowserPlugin
 			DataTable dt = new DataTable(ReturnedTableName);
 			dt.Columns.Add(FieldName, SourceView.Table.Columns[FieldName].DataType);
 
-			Object LastRow = null;
+			Object LastValue = null;
 
 			SourceView.Sort = FieldName;
 
@@ -1074,16 +1074,16 @@ namespace Galsato.Mark.Ellatec.Plugins.SongBrowserPlugin
 			foreach (DataRowView drv in SourceView)
 			{
 				//look at the next row, compare with the last row
-				if (LastRow == null || !ColumnEqual(LastRow, drv[FieldName]))
+				if (LastValue == null || !ColumnEqual(LastValue, drv[FieldName]))
 				{
-					LastRow = drv[FieldName];
+					LastValue = drv[FieldName];
 					// Null and empty strings both map to the display value, so a source with both
 					// gives two "[No ...]" rows.
-					if (LastRow == DBNull.Value || LastRow.ToString().Length == 0)
+					if (LastValue == DBNull.Value || LastValue.ToString().Length == 0)
 					{
 						dt.Rows.Add(new Object[] {NullDisplayValue});
 					}
-					else dt.Rows.Add(new Object[] {LastRow});
+					else dt.Rows.Add(new Object[] {LastValue});
 				}
 			}
 
