@@ -1036,9 +1036,9 @@ namespace Galsato.Mark.Ellatec.Plugins.SongBrowserPlugin
 			// Add a Selected column to the data table and init to false
 			songTable.Columns.Add("selected", Type.GetType("System.Boolean"));
 			songTable.Columns.Add("emptyspace", Type.GetType("System.String"));
-			foreach (DataRow dr2 in songTable.Rows) 
+			foreach (DataRow songRow in songTable.Rows) 
 			{
-				dr2["selected"] = false;
+				songRow["selected"] = false;
 			}
 		}
 
