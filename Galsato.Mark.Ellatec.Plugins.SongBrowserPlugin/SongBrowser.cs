@@ -592,8 +592,7 @@ namespace Galsato.Mark.Ellatec.Plugins.SongBrowserPlugin
 			GetiPodSongs();
 
 			Plugin p = new Plugin();
-			DataTable dt = p.GetPluginTable();
-			foreach (DataRow r in dt.Rows)
+			foreach (DataRow r in p.GetPluginTable().Rows)
 			{
 				try
 				{
@@ -701,17 +700,17 @@ namespace Galsato.Mark.Ellatec.Plugins.SongBrowserPlugin
 				if(t.FullName == ControlName) 
 				{
 					// Create user control
-					iPodSongsPlugin CL = (iPodSongsPlugin)myDLL.CreateInstance(ControlName);
+					iPodSongsPlugin songsPlugin = (iPodSongsPlugin)myDLL.CreateInstance(ControlName);
 					// Add a sub menu to the action button
-					ctxActions.MenuItems.Add(CL.Caption, new EventHandler(this.ActionMenu_Click));
-					actionPlugins.Add(CL);
+					ctxActions.MenuItems.Add(songsPlugin.Caption, new EventHandler(this.ActionMenu_Click));
+					actionPlugins.Add(songsPlugin);
 
-					CL.ProgressStart+=new ProgressStartDelegate(SongPlugIn_ProgressStart);
-					CL.ProgressUpdate+=new ProgressUpdateDelegate(SongPlugIn_ProgressUpdate);
-					CL.ProgressStop+=new ProgressStopDelegate(SongPlugIn_ProgressStop);
-					CL.MessageStart+=new MessageStartDelegate(SongPlugIn_MessageStart);
-					CL.MessageUpdate+=new MessageUpdateDelegate(SongPlugIn_MessageUpdate);
-					CL.MessageStop+=new MessageStopDelegate(SongPlugIn_MessageStop);
+					songsPlugin.ProgressStart+=new ProgressStartDelegate(SongPlugIn_ProgressStart);
+					songsPlugin.ProgressUpdate+=new ProgressUpdateDelegate(SongPlugIn_ProgressUpdate);
+					songsPlugin.ProgressStop+=new ProgressStopDelegate(SongPlugIn_ProgressStop);
+					songsPlugin.MessageStart+=new MessageStartDelegate(SongPlugIn_MessageStart);
+					songsPlugin.MessageUpdate+=new MessageUpdateDelegate(SongPlugIn_MessageUpdate);
+					songsPlugin.MessageStop+=new MessageStopDelegate(SongPlugIn_MessageStop);
 				}
 			}
 		}
@@ -1037,9 +1036,9 @@ namespace Galsato.Mark.Ellatec.Plugins.SongBrowserPlugin
 			// Add a Selected column to the data table and init to false
 			songTable.Columns.Add("selected", Type.GetType("System.Boolean"));
 			songTable.Columns.Add("emptyspace", Type.GetType("System.String"));
-			foreach (DataRow dr2 in songTable.Rows) 
+			foreach (DataRow songRow in songTable.Rows) 
 			{
-				dr2["selected"] = false;
+				songRow["selected"] = false;
 			}
 		}
 
@@ -1054,8 +1053,7 @@ namespace Galsato.Mark.Ellatec.Plugins.SongBrowserPlugin
 
 		private DataTable SelectDistinct(string ReturnedTableName, DataTable SourceTable, string FieldName, string NullDisplayValue) 
 		{
-			DataView dv = new DataView(SourceTable);
-			return SelectDistinct(ReturnedTableName, dv, FieldName, NullDisplayValue);
+			return SelectDistinct(ReturnedTableName, new DataView(SourceTable), FieldName, NullDisplayValue);
 		}
 
 		/// <summary>
@@ -1068,7 +1066,7 @@ namespace Galsato.Mark.Ellatec.Plugins.SongBrowserPlugin
 			DataTable dt = new DataTable(ReturnedTableName);
 			dt.Columns.Add(FieldName, SourceView.Table.Columns[FieldName].DataType);
 
-			Object LastRow = null;
+			Object LastValue = null;
 
 			SourceView.Sort = FieldName;
 
@@ -1076,16 +1074,16 @@ namespace Galsato.Mark.Ellatec.Plugins.SongBrowserPlugin
 			foreach (DataRowView drv in SourceView)
 			{
 				//look at the next row, compare with the last row
-				if (LastRow == null || !ColumnEqual(LastRow, drv[FieldName]))
+				if (LastValue == null || !ColumnEqual(LastValue, drv[FieldName]))
 				{
-					LastRow = drv[FieldName];
+					LastValue = drv[FieldName];
 					// Null and empty strings both map to the display value, so a source with both
 					// gives two "[No ...]" rows.
-					if (LastRow == DBNull.Value || LastRow.ToString().Length == 0)
+					if (LastValue == DBNull.Value || LastValue.ToString().Length == 0)
 					{
 						dt.Rows.Add(new Object[] {NullDisplayValue});
 					}
-					else dt.Rows.Add(new Object[] {LastRow});
+					else dt.Rows.Add(new Object[] {LastValue});
 				}
 			}
 
@@ -1170,18 +1168,17 @@ namespace Galsato.Mark.Ellatec.Plugins.SongBrowserPlugin
 				// The menu item's position is used as an index into actionPlugins. This holds only
 				// because AddPlugIn adds each menu item and its plugin together, in the same
 				// order.
-				int index = smi.Index;
-				iPodSongsPlugin CL = (iPodSongsPlugin)actionPlugins[index];
+				iPodSongsPlugin songsPlugin = (iPodSongsPlugin)actionPlugins[smi.Index];
 				actionPlugin = new ActionPlugin();
 				// Set the parent to the action window
-				CL.Parent = actionPlugin;
-				CL.iPodDrive = iPodDrive;
-				CL.Close+=new CloseDelegate(ActionPlugin_Close);
-				CL.SongTable = SelectedSongsTable;
-				CL.GetProgressCancelled+=new GetProgressCancelledDelegate(this.GetProgressCancelled);
-				CL.SetProgressCancelled+=new SetProgressCancelledDelegate(this.SetProgressCancelled);
-				actionPlugin.ClientSize = CL.Size;
-				actionPlugin.Text = CL.Caption;
+				songsPlugin.Parent = actionPlugin;
+				songsPlugin.iPodDrive = iPodDrive;
+				songsPlugin.Close+=new CloseDelegate(ActionPlugin_Close);
+				songsPlugin.SongTable = SelectedSongsTable;
+				songsPlugin.GetProgressCancelled+=new GetProgressCancelledDelegate(this.GetProgressCancelled);
+				songsPlugin.SetProgressCancelled+=new SetProgressCancelledDelegate(this.SetProgressCancelled);
+				actionPlugin.ClientSize = songsPlugin.Size;
+				actionPlugin.Text = songsPlugin.Caption;
 				actionPlugin.ShowDialog();
 			}
 			else 
