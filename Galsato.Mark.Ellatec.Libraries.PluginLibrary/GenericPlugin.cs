@@ -337,8 +337,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
             // This builds a fresh Plugin and returns the table it loads. The four flags passed in
             // play no part in what is returned.
             Plugin p = new Plugin();
-            System.Data.DataTable dt = p.GetPluginTable();
-            return(dt);
+            return(p.GetPluginTable());
         }
 
         /// <summary>

@@ -152,9 +152,8 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 
 			// get the name of the DB file
 			string filename	 = "CheckedFolders_" + OutlookItemType.ToString() + ".xml";
-            string path		 = Application.UserAppDataPath;
 
-			dbFile = path + @"\" + filename;
+			dbFile = Application.UserAppDataPath + @"\" + filename;
 
 			DataSet ds	= new DataSet("checkedfolderds");
 

@@ -440,8 +440,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 				{
 					// Shuffles are recognised only by this file's presence; otherwise ipodType
 					// stays iPod4G.
-					string filePath = iPodDrive + "\\iPod_Control\\iTunes\\iTunesShuffle";
-					if (File.Exists(filePath))
+					if (File.Exists(iPodDrive + "\\iPod_Control\\iTunes\\iTunesShuffle"))
 						ipodType = iPodTypes.iPodshuffle;
 				}
 			}//if (iPodDrive.Length > 0)
