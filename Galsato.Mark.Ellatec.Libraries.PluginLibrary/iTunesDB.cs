@@ -327,7 +327,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 				songRow["priorrating"] = intPriorRating;
 
 				//now add in stars
-				int totStars = System.Convert.ToInt32(intRating/20);
+				int totStars = intRating/20;
 				string strStars = "";
 
 				for (int i = 0; i < totStars; i++)
