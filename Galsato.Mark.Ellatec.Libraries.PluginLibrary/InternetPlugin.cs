@@ -170,27 +170,27 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
                 //if it is XML, figure out what encoding to use to convert bData to string
                 if (sTemp.Length > 20 && sTemp.StartsWith("<?xml"))
                 {
-                    // Take <?xml version="1.0" encoding="UTF-8"?> as an example. i1 points at
-                    // "encoding=", i2 at the quote that follows it, i3 at the closing quote, and
-                    // s1 becomes "UTF-8". The index can never be 0 here, because the text begins
+                    // Take <?xml version="1.0" encoding="UTF-8"?> as an example. iEncoding points at
+                    // "encoding=", iOpenQuote at the quote that follows it, iCloseQuote at the closing quote, and
+                    // sEncoding becomes "UTF-8". The index can never be 0 here, because the text begins
                     // with "<?xml".
-                    int i1 = sTemp.IndexOf("encoding=");
-                    if (i1 > 0)
+                    int iEncoding = sTemp.IndexOf("encoding=");
+                    if (iEncoding > 0)
                     {
                         // Only double quotes are searched for. A single-quoted encoding name is
                         // not matched, and the text stays in the default decoding.
-                        int i2 = sTemp.IndexOf("\"", i1);
-                        if (i2 > -1)
+                        int iOpenQuote = sTemp.IndexOf("\"", iEncoding);
+                        if (iOpenQuote > -1)
                         {
-                            // This searches from i2 + 1 so that the closing quote is found rather
-                            // than the opening quote at i2.
-                            int i3 = sTemp.IndexOf("\"", i2 + 1);
-                            if (i3 > -1)
+                            // This searches from iOpenQuote + 1 so that the closing quote is found rather
+                            // than the opening quote at iOpenQuote.
+                            int iCloseQuote = sTemp.IndexOf("\"", iOpenQuote + 1);
+                            if (iCloseQuote > -1)
                             {
-                                string s1 = sTemp.Substring(i2 + 1, i3 - i2 - 1);
+                                string sEncoding = sTemp.Substring(iOpenQuote + 1, iCloseQuote - iOpenQuote - 1);
                                 // An encoding name that GetEncoding does not recognise throws, and
                                 // that ends up in the catch below as "ERROR:" text.
-                                sTemp = System.Text.Encoding.GetEncoding(s1).GetString(bData);
+                                sTemp = System.Text.Encoding.GetEncoding(sEncoding).GetString(bData);
                             }
                         }
                     }
