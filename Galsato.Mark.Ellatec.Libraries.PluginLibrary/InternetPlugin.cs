@@ -158,11 +158,11 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
                 SetupProxy();
 
                 //open a web client to download the URL
-                System.Net.WebClient w1 = new System.Net.WebClient();
+                System.Net.WebClient webClient = new System.Net.WebClient();
 
                 // The page is fetched as raw bytes so it can be decoded a second time below if an
                 // XML declaration names another encoding.
-                byte[] bData = w1.DownloadData(WebURL);
+                byte[] bData = webClient.DownloadData(WebURL);
                 // The first decode uses the system's default code page, and that is enough to read
                 // the XML declaration.
                 sTemp = System.Text.Encoding.Default.GetString(bData);
@@ -221,7 +221,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
                 SetupProxy();
 
                 //open a web client to download the URL
-                System.Net.WebClient w1 = new System.Net.WebClient();
+                System.Net.WebClient webClient = new System.Net.WebClient();
 
                 //create parent directory if it doesn't exist
                 int iTemp = LocalFile.LastIndexOf("\\");
@@ -234,7 +234,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
                     if (System.IO.Directory.Exists(sTemp) == false) System.IO.Directory.CreateDirectory(sTemp);
                 }
                 //download file
-                w1.DownloadFile(WebURL, LocalFile);
+                webClient.DownloadFile(WebURL, LocalFile);
 
                 return ("OK");
             }
