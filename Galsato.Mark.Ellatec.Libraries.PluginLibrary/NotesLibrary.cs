@@ -42,7 +42,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 			string page;
 			char[] ch;
 			int pagenum;
-			int NumChars;
+			int nextpagenum;
 			string nextpage;
 			string FullSavePath;
 			string BasePath;
@@ -205,9 +205,9 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 								// GetEntireNoteText strips this link again when reading.
 								if (sPos < Body.Length)
 								{
-									NumChars = pagenum + 1;
-									nextpage = "Page " + NumChars.ToString() + ".txt";
-									f.WriteLine("\r\n\r\n<a href=\"" + nextpage + "\">Page " + NumChars.ToString() + "</a>");
+									nextpagenum = pagenum + 1;
+									nextpage = "Page " + nextpagenum.ToString() + ".txt";
+									f.WriteLine("\r\n\r\n<a href=\"" + nextpage + "\">Page " + nextpagenum.ToString() + "</a>");
 								}
 							}
 							catch(Exception err)
