@@ -513,7 +513,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 			string SearchPath;
 			DataRow r;
 			int i;
-			string tmp;
+			string foldername;
 
 			if (NotesAsContacts) subpath = "Contacts\\"; else subpath = "Notes\\";
 
@@ -533,8 +533,8 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 				{
 					r = ReturnValue.NewRow();
 					i = f.LastIndexOf("\\");
-					if (i > -1) tmp = f.Substring(i+1); else tmp = f;
-					r["foldername"] = tmp;
+					if (i > -1) foldername = f.Substring(i+1); else foldername = f;
+					r["foldername"] = foldername;
 					r["folderpath"] = f;
 					ReturnValue.Rows.Add(r);
 				}
@@ -563,7 +563,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 			string outline;
 			string infoline;
 			int i;
-			string tmp;
+			string title;
 			DataRow r;
 
 			if (NotesAsContacts)
@@ -591,10 +591,10 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 								infoline = sr.ReadLine();
 								// Substring(4) drops one character after "FN:", which is the "_"
 								// prefix that TransferNoteToiPod adds.
-								if (infoline.StartsWith("FN:")) tmp = infoline.Substring(4); else tmp = dirpath;
+								if (infoline.StartsWith("FN:")) title = infoline.Substring(4); else title = dirpath;
 										
 								r = ReturnValue.NewRow();
-								r["title"] = tmp;
+								r["title"] = title;
 								r["path"] = fn;
 								r["filename"] = dirpath;
 								r["multipart"] = false;
