@@ -558,7 +558,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 			bool IncludeAppFolder = Convert.ToBoolean(indb.Get("Notes Library", "IncludeAppFolder", "False"));
 
 			string pathstring;
-			string dirpath;
+			string filename;
 			StreamReader sr;
 			string outline;
 			string infoline;
@@ -587,16 +587,16 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 							if (infoline == "PRODID:" + Application.ProductName)
 							{
 								i = fn.LastIndexOf("\\");
-								dirpath = fn.Substring(i + 1);
+								filename = fn.Substring(i + 1);
 								infoline = sr.ReadLine();
 								// Substring(4) drops one character after "FN:", which is the "_"
 								// prefix that TransferNoteToiPod adds.
-								if (infoline.StartsWith("FN:")) title = infoline.Substring(4); else title = dirpath;
+								if (infoline.StartsWith("FN:")) title = infoline.Substring(4); else title = filename;
 										
 								r = ReturnValue.NewRow();
 								r["title"] = title;
 								r["path"] = fn;
-								r["filename"] = dirpath;
+								r["filename"] = filename;
 								r["multipart"] = false;
 								ReturnValue.Rows.Add(r);
 							}
@@ -632,12 +632,12 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 					foreach (string d in System.IO.Directory.GetDirectories(pathstring))
 					{
 						i = d.LastIndexOf("\\");
-						if (i > -1) dirpath = d.Substring(i+1); else dirpath = d;
+						if (i > -1) filename = d.Substring(i+1); else filename = d;
 						
 						r = ReturnValue.NewRow();
-						r["title"] = dirpath;
+						r["title"] = filename;
 						r["path"] = d;
-						r["filename"] = dirpath;
+						r["filename"] = filename;
 						r["multipart"] = true;
 						ReturnValue.Rows.Add(r);
 					}
@@ -649,7 +649,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 						sr.Close();
 							
 						i = fn.LastIndexOf("\\");
-						if (i > -1) dirpath = fn.Substring(i + 1); else dirpath = fn;
+						if (i > -1) filename = fn.Substring(i + 1); else filename = fn;
 								
 						// An empty file has no first line, so the file name is used as the title.
 						if (outline != null)
@@ -659,13 +659,13 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 						}
 						else
 						{
-							outline = dirpath;
+							outline = filename;
 						}
 								
 						r = ReturnValue.NewRow();
 						r["title"] = outline;
 						r["path"] = fn;
-						r["filename"] = dirpath;
+						r["filename"] = filename;
 						r["multipart"] = false;
 						ReturnValue.Rows.Add(r);
 					}
