@@ -455,22 +455,22 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 		/// </summary>
 		public static string GetiPodName(string iPodDriveLetter)
 		{
-			string driveName;
+			string deviceInfoFile;
 			string iPodNameString = "";
 
 			try
 			{
 				if (iPodDriveLetter.Length > 0)
 				{
-					driveName = iPodDriveLetter + "\\iPod_Control\\iTunes\\DeviceInfo";
+					deviceInfoFile = iPodDriveLetter + "\\iPod_Control\\iTunes\\DeviceInfo";
 
 
 
 
-					if (File.Exists(driveName))
+					if (File.Exists(deviceInfoFile))
 					{
 						//open the deviceinfo file
-						FileStream fs = new FileStream(driveName,FileMode.Open);
+						FileStream fs = new FileStream(deviceInfoFile,FileMode.Open);
 
 						//use BinaryReader to read the Unicode string
 						BinaryReader br = new BinaryReader(fs,System.Text.Encoding.Unicode);
