@@ -480,7 +480,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 						ushort strLen = br.ReadUInt16();
 
 						//now pull back just enough chars to fill iPodNameString
-						string myString = new string(br.ReadChars(strLen));
+						string deviceName = new string(br.ReadChars(strLen));
 
 						//close and resources
 						br.Close();
@@ -488,7 +488,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 						// finalization.
 						fs.Close();
 
-						iPodNameString = myString;
+						iPodNameString = deviceName;
 
 					}
 					else
