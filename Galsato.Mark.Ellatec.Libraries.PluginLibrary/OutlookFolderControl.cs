@@ -301,16 +301,16 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 				e.Node.Nodes.Clear();
 				if (f.Folders.Count > 0)
 				{
-					foreach (Outlook.MAPIFolder f2 in f.Folders)
+					foreach (Outlook.MAPIFolder subFolder in f.Folders)
 					{
 						bool skipIt = false;
 
 						// only add valid items for this item type
-						if (f2.DefaultItemType == outlookItemType)
+						if (subFolder.DefaultItemType == outlookItemType)
 						{
 							// otherwise add the node
-							TreeNode node = new TreeNode(f2.Name);
-							switch (f2.DefaultItemType)
+							TreeNode node = new TreeNode(subFolder.Name);
+							switch (subFolder.DefaultItemType)
 							{
 								case Outlook.OlItemType.olMailItem	:
 									node.ImageIndex = 1;
@@ -335,7 +335,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 								default:
 									// we will set the image here so we can skip a node
 									// if it does not have any subfolders
-									if (f2.Folders.Count > 0)
+									if (subFolder.Folders.Count > 0)
 									{
 										node.ImageIndex = 0;
 										node.SelectedImageIndex = 0;
@@ -346,12 +346,12 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 
 							if (!skipIt)
 							{
-								node.Tag = f2;
-								if (f2.Folders.Count > 0) node.Nodes.Add("dummy node");
+								node.Tag = subFolder;
+								if (subFolder.Folders.Count > 0) node.Nodes.Add("dummy node");
 								e.Node.Nodes.Add(node);
 
 								// ok, let's check the XmlFile to see if we have already checked this
-								DataRow[] dr = checkedFolderDataSet.Tables[0].Select("storeid = '" + f2.StoreID.Replace("'", "''") + "' AND entryid = '" + f2.EntryID.Replace("'", "''") + "'");
+								DataRow[] dr = checkedFolderDataSet.Tables[0].Select("storeid = '" + subFolder.StoreID.Replace("'", "''") + "' AND entryid = '" + subFolder.EntryID.Replace("'", "''") + "'");
 								
 								// and then set it to the correct state
 								bool checkState = (dr.GetLength(0) > 0);
