@@ -197,7 +197,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 			//remainder of section also junks
 
 			int intlength_of_mhbd_section = br.ReadInt32();
-			int iii = br.ReadInt32();  //not understood
+			int iiunknown = br.ReadInt32();  //not understood
 
 			junkBytes = br.ReadBytes(4);  //unknown junk
 			junkBytes = br.ReadBytes(4);  //unknown junk
@@ -298,7 +298,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 
 			junkBytes = br.ReadBytes(1);
 			int intPriorRating = Convert.ToInt32(junkBytes[0]);
-			int ii = br.ReadInt16();
+			int iiunknown = br.ReadInt16();
 
 			junkBytes = br.ReadBytes(4);
 
