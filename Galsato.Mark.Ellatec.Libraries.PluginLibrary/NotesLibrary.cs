@@ -31,7 +31,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 		/// </summary>
 		public static string TransferNoteToiPod(string iPodDriveLetter, string Title, string Body, string NoteDir, bool OverwriteDuplicate, string FilePrefix)
 		{
-			SettingsDB indb = new SettingsDB();
+			SettingsDB settings = new SettingsDB();
 			string NoteLocation;
 			bool IncludeAppFolder;
 			StreamWriter f = null;
@@ -49,8 +49,8 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 			string NoteFile;
 			string savedfile;
 
-			NoteLocation = indb.Get("Notes Library", "NoteLocation", "N");
-			IncludeAppFolder = Convert.ToBoolean(indb.Get("Notes Library", "IncludeAppFolder", "False"));
+			NoteLocation = settings.Get("Notes Library", "NoteLocation", "N");
+			IncludeAppFolder = Convert.ToBoolean(settings.Get("Notes Library", "IncludeAppFolder", "False"));
 
 			// With "C" the note goes to the contacts tree, and OverwriteDuplicate and the HTML
 			// clean-up below are not applied.
@@ -294,12 +294,12 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 		/// </summary>
 		public static void DeleteNoteDirectory(string iPodDriveLetter, string NoteDir)
 		{
-			SettingsDB indb = new SettingsDB();
+			SettingsDB settings = new SettingsDB();
 			string NoteLocation;
 			bool IncludeAppFolder;
 			string FullSavePath;
 			
-			NoteLocation = indb.Get("Notes Library", "NoteLocation", "N");
+			NoteLocation = settings.Get("Notes Library", "NoteLocation", "N");
 
 			if (NoteLocation == "C")
 			{
@@ -308,7 +308,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 			}
 			else
 			{
-				IncludeAppFolder = Convert.ToBoolean(indb.Get("Notes Library", "IncludeAppFolder", "False"));
+				IncludeAppFolder = Convert.ToBoolean(settings.Get("Notes Library", "IncludeAppFolder", "False"));
 
 				if (IncludeAppFolder)
 				{
@@ -351,10 +351,10 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 		public static bool DeleteNotesByDate(string iPodDriveLetter, string NotePath, DateTime DeleteToDate, bool AsContact)
 		{
 			bool ReturnValue = false;
-			SettingsDB indb = new SettingsDB();
+			SettingsDB settings = new SettingsDB();
 			StringBuilder NoteBody = new StringBuilder();
 			string SaveDir;
-			bool IncludeAppFolder = Convert.ToBoolean(indb.Get("Notes Library", "IncludeAppFolder", "False"));
+			bool IncludeAppFolder = Convert.ToBoolean(settings.Get("Notes Library", "IncludeAppFolder", "False"));
 		
 			try
 			{
@@ -434,10 +434,10 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 		public static bool DeleteNoteFromiPod(string iPodDriveLetter, string NotePath, string NoteFileName, bool AsContact)
 		{
 			bool ReturnValue = false;
-			SettingsDB indb = new SettingsDB();
+			SettingsDB settings = new SettingsDB();
 			StringBuilder NoteBody = new StringBuilder();
 			string SaveDir;
-			bool IncludeAppFolder = Convert.ToBoolean(indb.Get("Notes Library", "IncludeAppFolder", "False"));
+			bool IncludeAppFolder = Convert.ToBoolean(settings.Get("Notes Library", "IncludeAppFolder", "False"));
 		
 			try
 			{
@@ -505,8 +505,8 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 			ReturnValue.Columns.Add("foldername", System.Type.GetType("System.String"));
 			ReturnValue.Columns.Add("folderpath", System.Type.GetType("System.String"));
 
-			SettingsDB indb = new SettingsDB();
-			bool IncludeAppFolder = Convert.ToBoolean(indb.Get("Notes Library", "IncludeAppFolder", "False"));
+			SettingsDB settings = new SettingsDB();
+			bool IncludeAppFolder = Convert.ToBoolean(settings.Get("Notes Library", "IncludeAppFolder", "False"));
 
 			if (NoteDir.Length > 0) NoteDir = NoteDir + "\\";
 			string subpath;
@@ -554,8 +554,8 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 			ReturnValue.Columns.Add("filename", System.Type.GetType("System.String"));
 			ReturnValue.Columns.Add("multipart", System.Type.GetType("System.Boolean"));
 
-			SettingsDB indb = new SettingsDB();
-			bool IncludeAppFolder = Convert.ToBoolean(indb.Get("Notes Library", "IncludeAppFolder", "False"));
+			SettingsDB settings = new SettingsDB();
+			bool IncludeAppFolder = Convert.ToBoolean(settings.Get("Notes Library", "IncludeAppFolder", "False"));
 
 			string pathstring;
 			string filename;
@@ -681,10 +681,10 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 		/// </summary>
 		public static string GetEntireNoteText(string iPodDriveLetter, string NotePath, string NoteFileName, bool AsContact)
 		{
-			SettingsDB indb = new SettingsDB();
+			SettingsDB settings = new SettingsDB();
 			StringBuilder NoteBody = new StringBuilder();
 			string SaveDir;
-			bool IncludeAppFolder = Convert.ToBoolean(indb.Get("Notes Library", "IncludeAppFolder", "False"));
+			bool IncludeAppFolder = Convert.ToBoolean(settings.Get("Notes Library", "IncludeAppFolder", "False"));
 		
 			try
 			{
