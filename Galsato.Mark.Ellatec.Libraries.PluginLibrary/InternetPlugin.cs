@@ -151,7 +151,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
         /// <returns>String containing Url contents</returns>
         private static string WebDownloadToStringWorker(string WebURL)
         {
-            string sTemp;
+            string sPageText;
             try
             {
                 //Set up a proxy if there is one
@@ -165,38 +165,38 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
                 byte[] bData = webClient.DownloadData(WebURL);
                 // The first decode uses the system's default code page, and that is enough to read
                 // the XML declaration.
-                sTemp = System.Text.Encoding.Default.GetString(bData);
+                sPageText = System.Text.Encoding.Default.GetString(bData);
 
                 //if it is XML, figure out what encoding to use to convert bData to string
-                if (sTemp.Length > 20 && sTemp.StartsWith("<?xml"))
+                if (sPageText.Length > 20 && sPageText.StartsWith("<?xml"))
                 {
                     // Take <?xml version="1.0" encoding="UTF-8"?> as an example. iEncoding points at
                     // "encoding=", iOpenQuote at the quote that follows it, iCloseQuote at the closing quote, and
                     // sEncoding becomes "UTF-8". The index can never be 0 here, because the text begins
                     // with "<?xml".
-                    int iEncoding = sTemp.IndexOf("encoding=");
+                    int iEncoding = sPageText.IndexOf("encoding=");
                     if (iEncoding > 0)
                     {
                         // Only double quotes are searched for. A single-quoted encoding name is
                         // not matched, and the text stays in the default decoding.
-                        int iOpenQuote = sTemp.IndexOf("\"", iEncoding);
+                        int iOpenQuote = sPageText.IndexOf("\"", iEncoding);
                         if (iOpenQuote > -1)
                         {
                             // This searches from iOpenQuote + 1 so that the closing quote is found rather
                             // than the opening quote at iOpenQuote.
-                            int iCloseQuote = sTemp.IndexOf("\"", iOpenQuote + 1);
+                            int iCloseQuote = sPageText.IndexOf("\"", iOpenQuote + 1);
                             if (iCloseQuote > -1)
                             {
-                                string sEncoding = sTemp.Substring(iOpenQuote + 1, iCloseQuote - iOpenQuote - 1);
+                                string sEncoding = sPageText.Substring(iOpenQuote + 1, iCloseQuote - iOpenQuote - 1);
                                 // An encoding name that GetEncoding does not recognise throws, and
                                 // that ends up in the catch below as "ERROR:" text.
-                                sTemp = System.Text.Encoding.GetEncoding(sEncoding).GetString(bData);
+                                sPageText = System.Text.Encoding.GetEncoding(sEncoding).GetString(bData);
                             }
                         }
                     }
                 }
 
-                return (sTemp);
+                return (sPageText);
             }
             catch (Exception ex)
             {
@@ -214,7 +214,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
         /// <returns>String containing "OK" if successful, "ERROR:" + <error> if not successful</returns>
         private static string WebDownloadFileWorker(string WebURL, string LocalFile)
         {
-            string sTemp;
+            string sDirectory;
             try
             {
                 //Set up a proxy if there is one
@@ -224,14 +224,14 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
                 System.Net.WebClient webClient = new System.Net.WebClient();
 
                 //create parent directory if it doesn't exist
-                int iTemp = LocalFile.LastIndexOf("\\");
+                int iLastBackslash = LocalFile.LastIndexOf("\\");
                 // Only a backslash is treated as a path separator. For example, "C:\data\a.mp3"
                 // gives "C:\data". A name with no backslash, or with one only at position 0, skips
                 // directory creation.
-                if (iTemp > 0)
+                if (iLastBackslash > 0)
                 {
-                    sTemp = LocalFile.Substring(0, iTemp);
-                    if (System.IO.Directory.Exists(sTemp) == false) System.IO.Directory.CreateDirectory(sTemp);
+                    sDirectory = LocalFile.Substring(0, iLastBackslash);
+                    if (System.IO.Directory.Exists(sDirectory) == false) System.IO.Directory.CreateDirectory(sDirectory);
                 }
                 //download file
                 webClient.DownloadFile(WebURL, LocalFile);
