@@ -31,7 +31,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 		/// </summary>
 		public static string TransferNoteToiPod(string iPodDriveLetter, string Title, string Body, string NoteDir, bool OverwriteDuplicate, string FilePrefix)
 		{
-			SettingsDB indb = new SettingsDB();
+			SettingsDB settings = new SettingsDB();
 			string NoteLocation;
 			bool IncludeAppFolder;
 			StreamWriter f = null;
@@ -42,15 +42,15 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 			string page;
 			char[] ch;
 			int pagenum;
-			int NumChars;
+			int nextpagenum;
 			string nextpage;
 			string FullSavePath;
 			string BasePath;
 			string NoteFile;
 			string savedfile;
 
-			NoteLocation = indb.Get("Notes Library", "NoteLocation", "N");
-			IncludeAppFolder = Convert.ToBoolean(indb.Get("Notes Library", "IncludeAppFolder", "False"));
+			NoteLocation = settings.Get("Notes Library", "NoteLocation", "N");
+			IncludeAppFolder = Convert.ToBoolean(settings.Get("Notes Library", "IncludeAppFolder", "False"));
 
 			// With "C" the note goes to the contacts tree, and OverwriteDuplicate and the HTML
 			// clean-up below are not applied.
@@ -205,9 +205,9 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 								// GetEntireNoteText strips this link again when reading.
 								if (sPos < Body.Length)
 								{
-									NumChars = pagenum + 1;
-									nextpage = "Page " + NumChars.ToString() + ".txt";
-									f.WriteLine("\r\n\r\n<a href=\"" + nextpage + "\">Page " + NumChars.ToString() + "</a>");
+									nextpagenum = pagenum + 1;
+									nextpage = "Page " + nextpagenum.ToString() + ".txt";
+									f.WriteLine("\r\n\r\n<a href=\"" + nextpage + "\">Page " + nextpagenum.ToString() + "</a>");
 								}
 							}
 							catch(Exception err)
@@ -294,12 +294,12 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 		/// </summary>
 		public static void DeleteNoteDirectory(string iPodDriveLetter, string NoteDir)
 		{
-			SettingsDB indb = new SettingsDB();
+			SettingsDB settings = new SettingsDB();
 			string NoteLocation;
 			bool IncludeAppFolder;
 			string FullSavePath;
 			
-			NoteLocation = indb.Get("Notes Library", "NoteLocation", "N");
+			NoteLocation = settings.Get("Notes Library", "NoteLocation", "N");
 
 			if (NoteLocation == "C")
 			{
@@ -308,7 +308,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 			}
 			else
 			{
-				IncludeAppFolder = Convert.ToBoolean(indb.Get("Notes Library", "IncludeAppFolder", "False"));
+				IncludeAppFolder = Convert.ToBoolean(settings.Get("Notes Library", "IncludeAppFolder", "False"));
 
 				if (IncludeAppFolder)
 				{
@@ -351,10 +351,10 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 		public static bool DeleteNotesByDate(string iPodDriveLetter, string NotePath, DateTime DeleteToDate, bool AsContact)
 		{
 			bool ReturnValue = false;
-			SettingsDB indb = new SettingsDB();
+			SettingsDB settings = new SettingsDB();
 			StringBuilder NoteBody = new StringBuilder();
 			string SaveDir;
-			bool IncludeAppFolder = Convert.ToBoolean(indb.Get("Notes Library", "IncludeAppFolder", "False"));
+			bool IncludeAppFolder = Convert.ToBoolean(settings.Get("Notes Library", "IncludeAppFolder", "False"));
 		
 			try
 			{
@@ -434,10 +434,10 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 		public static bool DeleteNoteFromiPod(string iPodDriveLetter, string NotePath, string NoteFileName, bool AsContact)
 		{
 			bool ReturnValue = false;
-			SettingsDB indb = new SettingsDB();
+			SettingsDB settings = new SettingsDB();
 			StringBuilder NoteBody = new StringBuilder();
 			string SaveDir;
-			bool IncludeAppFolder = Convert.ToBoolean(indb.Get("Notes Library", "IncludeAppFolder", "False"));
+			bool IncludeAppFolder = Convert.ToBoolean(settings.Get("Notes Library", "IncludeAppFolder", "False"));
 		
 			try
 			{
@@ -505,15 +505,15 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 			ReturnValue.Columns.Add("foldername", System.Type.GetType("System.String"));
 			ReturnValue.Columns.Add("folderpath", System.Type.GetType("System.String"));
 
-			SettingsDB indb = new SettingsDB();
-			bool IncludeAppFolder = Convert.ToBoolean(indb.Get("Notes Library", "IncludeAppFolder", "False"));
+			SettingsDB settings = new SettingsDB();
+			bool IncludeAppFolder = Convert.ToBoolean(settings.Get("Notes Library", "IncludeAppFolder", "False"));
 
 			if (NoteDir.Length > 0) NoteDir = NoteDir + "\\";
 			string subpath;
 			string SearchPath;
 			DataRow r;
 			int i;
-			string tmp;
+			string foldername;
 
 			if (NotesAsContacts) subpath = "Contacts\\"; else subpath = "Notes\\";
 
@@ -533,8 +533,8 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 				{
 					r = ReturnValue.NewRow();
 					i = f.LastIndexOf("\\");
-					if (i > -1) tmp = f.Substring(i+1); else tmp = f;
-					r["foldername"] = tmp;
+					if (i > -1) foldername = f.Substring(i+1); else foldername = f;
+					r["foldername"] = foldername;
 					r["folderpath"] = f;
 					ReturnValue.Rows.Add(r);
 				}
@@ -554,16 +554,16 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 			ReturnValue.Columns.Add("filename", System.Type.GetType("System.String"));
 			ReturnValue.Columns.Add("multipart", System.Type.GetType("System.Boolean"));
 
-			SettingsDB indb = new SettingsDB();
-			bool IncludeAppFolder = Convert.ToBoolean(indb.Get("Notes Library", "IncludeAppFolder", "False"));
+			SettingsDB settings = new SettingsDB();
+			bool IncludeAppFolder = Convert.ToBoolean(settings.Get("Notes Library", "IncludeAppFolder", "False"));
 
 			string pathstring;
-			string dirpath;
+			string filename;
 			StreamReader sr;
 			string outline;
 			string infoline;
 			int i;
-			string tmp;
+			string title;
 			DataRow r;
 
 			if (NotesAsContacts)
@@ -587,16 +587,16 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 							if (infoline == "PRODID:" + Application.ProductName)
 							{
 								i = fn.LastIndexOf("\\");
-								dirpath = fn.Substring(i + 1);
+								filename = fn.Substring(i + 1);
 								infoline = sr.ReadLine();
 								// Substring(4) drops one character after "FN:", which is the "_"
 								// prefix that TransferNoteToiPod adds.
-								if (infoline.StartsWith("FN:")) tmp = infoline.Substring(4); else tmp = dirpath;
+								if (infoline.StartsWith("FN:")) title = infoline.Substring(4); else title = filename;
 										
 								r = ReturnValue.NewRow();
-								r["title"] = tmp;
+								r["title"] = title;
 								r["path"] = fn;
-								r["filename"] = dirpath;
+								r["filename"] = filename;
 								r["multipart"] = false;
 								ReturnValue.Rows.Add(r);
 							}
@@ -632,12 +632,12 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 					foreach (string d in System.IO.Directory.GetDirectories(pathstring))
 					{
 						i = d.LastIndexOf("\\");
-						if (i > -1) dirpath = d.Substring(i+1); else dirpath = d;
+						if (i > -1) filename = d.Substring(i+1); else filename = d;
 						
 						r = ReturnValue.NewRow();
-						r["title"] = dirpath;
+						r["title"] = filename;
 						r["path"] = d;
-						r["filename"] = dirpath;
+						r["filename"] = filename;
 						r["multipart"] = true;
 						ReturnValue.Rows.Add(r);
 					}
@@ -649,7 +649,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 						sr.Close();
 							
 						i = fn.LastIndexOf("\\");
-						if (i > -1) dirpath = fn.Substring(i + 1); else dirpath = fn;
+						if (i > -1) filename = fn.Substring(i + 1); else filename = fn;
 								
 						// An empty file has no first line, so the file name is used as the title.
 						if (outline != null)
@@ -659,13 +659,13 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 						}
 						else
 						{
-							outline = dirpath;
+							outline = filename;
 						}
 								
 						r = ReturnValue.NewRow();
 						r["title"] = outline;
 						r["path"] = fn;
-						r["filename"] = dirpath;
+						r["filename"] = filename;
 						r["multipart"] = false;
 						ReturnValue.Rows.Add(r);
 					}
@@ -681,10 +681,10 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 		/// </summary>
 		public static string GetEntireNoteText(string iPodDriveLetter, string NotePath, string NoteFileName, bool AsContact)
 		{
-			SettingsDB indb = new SettingsDB();
+			SettingsDB settings = new SettingsDB();
 			StringBuilder NoteBody = new StringBuilder();
 			string SaveDir;
-			bool IncludeAppFolder = Convert.ToBoolean(indb.Get("Notes Library", "IncludeAppFolder", "False"));
+			bool IncludeAppFolder = Convert.ToBoolean(settings.Get("Notes Library", "IncludeAppFolder", "False"));
 		
 			try
 			{

@@ -440,8 +440,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 				{
 					// Shuffles are recognised only by this file's presence; otherwise ipodType
 					// stays iPod4G.
-					string filePath = iPodDrive + "\\iPod_Control\\iTunes\\iTunesShuffle";
-					if (File.Exists(filePath))
+					if (File.Exists(iPodDrive + "\\iPod_Control\\iTunes\\iTunesShuffle"))
 						ipodType = iPodTypes.iPodshuffle;
 				}
 			}//if (iPodDrive.Length > 0)
@@ -456,22 +455,22 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 		/// </summary>
 		public static string GetiPodName(string iPodDriveLetter)
 		{
-			string driveName;
+			string deviceInfoFile;
 			string iPodNameString = "";
 
 			try
 			{
 				if (iPodDriveLetter.Length > 0)
 				{
-					driveName = iPodDriveLetter + "\\iPod_Control\\iTunes\\DeviceInfo";
+					deviceInfoFile = iPodDriveLetter + "\\iPod_Control\\iTunes\\DeviceInfo";
 
 
 
 
-					if (File.Exists(driveName))
+					if (File.Exists(deviceInfoFile))
 					{
 						//open the deviceinfo file
-						FileStream fs = new FileStream(driveName,FileMode.Open);
+						FileStream fs = new FileStream(deviceInfoFile,FileMode.Open);
 
 						//use BinaryReader to read the Unicode string
 						BinaryReader br = new BinaryReader(fs,System.Text.Encoding.Unicode);
@@ -481,7 +480,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 						ushort strLen = br.ReadUInt16();
 
 						//now pull back just enough chars to fill iPodNameString
-						string myString = new string(br.ReadChars(strLen));
+						string deviceName = new string(br.ReadChars(strLen));
 
 						//close and resources
 						br.Close();
@@ -489,7 +488,7 @@ namespace Galsato.Mark.Ellatec.Libraries.PluginLibrary
 						// finalization.
 						fs.Close();
 
-						iPodNameString = myString;
+						iPodNameString = deviceName;
 
 					}
 					else
